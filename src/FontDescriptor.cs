@@ -1,0 +1,37 @@
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// Sequential layout keeps the field order that native code relies on when it reads this class as a
+/// font description block.
+/// </summary>
+[StructLayout(LayoutKind.Sequential)]
+public sealed class FontDescriptor
+{
+	public int Height;
+
+	public int Width;
+
+	public int Escapement;
+
+	public int Orientation;
+
+	public int Weight;
+
+	public byte Italic;
+
+	public byte Underline;
+
+	public byte StrikeOut;
+
+	public byte CharSet;
+
+	public byte OutPrecision;
+
+	public byte ClipPrecision;
+
+	public byte Quality;
+
+	public byte PitchAndFamily;
+
+	public char[] FaceName;
+}

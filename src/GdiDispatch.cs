@@ -1,0 +1,254 @@
+using System;
+
+/// <summary>
+/// Sends each GDI call to the Windows CE imports or to the desktop imports, depending on the
+/// platform found once at type load.
+/// </summary>
+public sealed class GdiDispatch
+{
+	/// <summary>
+	/// Evaluated once, so the choice holds for the whole process.
+	/// </summary>
+	static bool _isCE = (Environment.OSVersion.Platform == PlatformID.WinCE);
+
+	public GdiDispatch()
+	{
+	}
+
+	public static IntPtr CreateFont(IntPtr p)
+	{
+		if(_isCE)
+		{
+			return NativeCe.CreateFontIndirect(p);
+		}
+		return NativeDesktop.CreateFontIndirect(p);
+	}
+
+	public static int SetTextColor(IntPtr hDC, int color)
+	{
+		if(_isCE)
+		{
+			return NativeCe.SetTextColor(hDC, color);
+		}
+		return NativeDesktop.SetTextColor(hDC, color);
+	}
+
+	public static int DrawText(IntPtr hDC, string lpStr, ref NativeRect r, ModeFlags flags)
+	{
+		if(_isCE)
+		{
+			// Passes the string length explicitly, so a null string throws here.
+			return NativeCe.DrawText(hDC, lpStr, lpStr.Length, ref r, (uint)flags);
+		}
+		return NativeDesktop.DrawText(hDC, lpStr, lpStr.Length, ref r, (uint)flags);
+	}
+
+	public static unsafe void CopyMemory(byte* dst, byte* src, int size)
+	{
+		if(_isCE)
+		{
+			NativeCe.MemCopy(dst, src, size);
+		}
+		else
+		{
+			NativeDesktop.CopyMemory(dst, src, size);
+		}
+	}
+
+	public static IntPtr AllocLocal(int u, int size)
+	{
+		if(_isCE)
+		{
+			return NativeCe.LocalAlloc(u, size);
+		}
+		return NativeDesktop.LocalAlloc(u, size);
+	}
+
+	public static void FreeLocal(IntPtr p)
+	{
+		if(_isCE)
+		{
+			NativeCe.LocalFree(p);
+		}
+		else
+		{
+			NativeDesktop.LocalFree(p);
+		}
+	}
+
+	public static bool DeleteObject(IntPtr p)
+	{
+		if(_isCE)
+		{
+			return NativeCe.DeleteObject(p);
+		} 
+		return NativeDesktop.DeleteObject(p);
+	}
+
+	public static IntPtr SelectObject(IntPtr p, IntPtr p2)
+	{
+		if(_isCE)
+		{
+			return NativeCe.SelectObject(p, p2);
+		}
+		return NativeDesktop.SelectObject(p, p2);
+	}
+
+	public static int GetObject(IntPtr p, int i, ref BitmapInfo o)
+	{
+		if(_isCE)
+		{
+			return NativeCe.GetObject(p, i, ref o);
+		}
+
+		return NativeDesktop.GetObject(p, i, ref o);
+
+	}
+
+	public static IntPtr LoadBitmap(string file)
+	{
+		if(_isCE)
+		{
+			return NativeCe.LoadBitmapFile(file);
+		}
+		return NativeDesktop.LoadBitmapFile(file);
+	}
+
+	public static unsafe IntPtr CreateDibSection(IntPtr p, byte * lastError, uint u1, byte * * buf, IntPtr p2, uint u2)
+	{
+		if(_isCE)
+		{
+			return NativeCe.CreateDIBSection(p, lastError, u1, buf, p2, u2);
+		}
+		return NativeDesktop.CreateDIBSection(p, lastError, u1, buf, p2, u2);
+	}
+
+	public static IntPtr CreateCompatibleBitmap(IntPtr p, int width, int height)
+	{
+		if(_isCE)
+		{
+			return NativeCe.CreateCompatibleBitmap(p, width, height);
+		}
+		return NativeDesktop.CreateCompatibleBitmap(p, width, height);
+	}
+
+	public static bool BitBlt(IntPtr hDc, int x, int y, int nWidth, int nHeight, IntPtr hSrcDC, int xSrc, int ySrc, uint dwRop)
+	{
+		if(_isCE)
+		{
+			return NativeCe.BitBlt(hDc, x, y, nWidth, nHeight, hSrcDC, xSrc, ySrc, dwRop);
+		}
+		return NativeDesktop.BitBlt(hDc, x, y, nWidth, nHeight, hSrcDC, xSrc, ySrc, dwRop);
+	}
+
+	public static int StretchBlt(IntPtr hDc, int x, int y, int width, int height, IntPtr hSrcDC, int xSrc, int ySrc, int nSrcWidth, int nSrcHeight, uint dwRop)
+	{
+		if(_isCE)
+		{
+			return NativeCe.StretchBlt(hDc, x, y, width, height, hSrcDC, xSrc, ySrc, nSrcWidth, nSrcHeight, dwRop);
+		}
+		return NativeDesktop.StretchBlt(hDc, x, y, width, height, hSrcDC, xSrc, ySrc, nSrcWidth, nSrcHeight, dwRop);
+	}
+
+	public static int GetDeviceCaps(IntPtr hDC, int i)
+	{
+		if(_isCE)
+		{
+			return NativeCe.GetDeviceCaps(hDC, i);
+		}
+		return NativeDesktop.GetDeviceCaps(hDC, i);
+	}
+
+	public static int SetBkColor(IntPtr hDC, int c)
+	{
+		if(_isCE)
+		{
+			return NativeCe.SetBkColor(hDC, c);
+		}
+		return NativeDesktop.SetBkColor(hDC, c);
+	}
+
+	public static int SetBkMode(IntPtr hDC, int mode)
+	{
+		if(_isCE)
+		{
+			return NativeCe.SetBkMode(hDC, mode);
+		}
+		return NativeDesktop.SetBkMode(hDC, mode);
+	}
+
+	public static int GetLastError()
+	{
+		if(_isCE)
+		{
+			return NativeCe.GetLastError();
+		}
+		return NativeDesktop.GetLastError();
+	}
+
+	public static IntPtr GetCapture()
+	{
+		if(_isCE)
+		{
+			return NativeCe.GetCapture();
+		}
+		return NativeDesktop.GetCapture();
+	}
+
+	public static IntPtr GetActiveWindow()
+	{
+		if(_isCE)
+		{
+			return NativeCe.GetActiveWindow();
+		}
+		return NativeDesktop.GetActiveWindow();
+	}
+
+	public static IntPtr GetDc(IntPtr hwnd)
+	{
+		if(_isCE)
+		{
+			return NativeCe.GetDC(hwnd);
+		}
+		return NativeDesktop.GetDC(hwnd);
+	}
+
+	public static void ReleaseDc(IntPtr hwnd)
+	{
+		if(_isCE)
+		{
+			NativeCe.ReleaseDC(hwnd);
+		}
+		else
+		{
+			NativeDesktop.ReleaseDC(hwnd);
+		}
+	}
+
+	public static int ReleaseDcWindow(IntPtr hwnd, IntPtr hDC)
+	{
+		if(_isCE)
+		{
+			return NativeCe.ReleaseDC(hwnd, hDC);
+		}
+		return NativeDesktop.ReleaseDC(hwnd, hDC);
+	}
+
+	public static IntPtr CreateCompatibleDc(IntPtr hdc)
+	{
+		if(_isCE)
+		{
+			return NativeCe.CreateCompatibleDC(hdc);
+		}
+		return NativeDesktop.CreateCompatibleDC(hdc);
+	}
+
+	public static bool DeleteDc(IntPtr hdc)
+	{
+		if(_isCE)
+		{
+			return NativeCe.DeleteDC(hdc);
+		}
+		return NativeDesktop.DeleteDC(hdc);
+	}
+}

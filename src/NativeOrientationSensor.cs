@@ -1,0 +1,79 @@
+using System;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// Tilt source backed by the HTC sensor. The named event is signalled on both open and release.
+/// </summary>
+internal sealed class NativeOrientationSensor : OrientationMonitorBase
+{
+	[DllImport("HTCSensorSDK", EntryPoint = "HTCSensorGetDataOutput")]
+	private static extern IntPtr HTCSensorGetDataOutput(IntPtr handle, out AccelerationReading reading);
+
+	[DllImport("coredll", EntryPoint = "CloseHandle")]
+	private static extern bool CloseHandle(IntPtr handle);
+
+	[DllImport("coredll", EntryPoint = "CreateEvent", SetLastError = true)]
+	private static extern IntPtr CreateEvent(IntPtr attributes, bool manualReset, bool initialState, string name);
+
+	[DllImport("coredll", EntryPoint = "EventModify", SetLastError = true)]
+	private static extern bool EventModify(IntPtr hEvent, uint function);
+
+	private NativeOrientationSensor(IntPtr handle)
+	{
+		this.handle = handle;
+	}
+
+	protected override void ReleaseResources(bool disposing)
+	{
+		base.ReleaseResources(disposing);
+		// Zeroing the handle after closing it prevents a double close when release runs from both
+		// Dispose and the finalizer.
+		if (this.handle != IntPtr.Zero)
+		{
+			HtcSensorNative.HTCSensorClose(this.handle);
+			this.handle = IntPtr.Zero;
+		}
+		// A manual-reset event is created or opened by name, set, and then closed. Only the name
+		// gives other processes a way to see the signal.
+		IntPtr hEvent = NativeOrientationSensor.CreateEvent(IntPtr.Zero, true, false, StringResources.ReadResourceString(-156589872));
+		NativeOrientationSensor.SignalEvent(hEvent);
+		NativeOrientationSensor.CloseHandle(hEvent);
+	}
+
+	private static bool SignalEvent(IntPtr hEvent)
+	{
+		// 3 is the function code passed to EventModify to set the event.
+		return NativeOrientationSensor.EventModify(hEvent, 3U);
+	}
+
+	public AccelerationReading ReadDataOutput()
+	{
+		AccelerationReading result;
+		NativeOrientationSensor.HTCSensorGetDataOutput(this.handle, out result);
+		return result;
+	}
+
+	public static NativeOrientationSensor OpenSensor()
+	{
+		IntPtr hEvent = NativeOrientationSensor.CreateEvent(IntPtr.Zero, true, false, StringResources.ReadResourceString(-156589874));
+		NativeOrientationSensor.SignalEvent(hEvent);
+		NativeOrientationSensor.CloseHandle(hEvent);
+		// The event is signalled before the sensor is opened.
+		IntPtr handle = HtcSensorNative.HTCSensorOpen(SensorKind.Tilt);
+		return new NativeOrientationSensor(handle);
+	}
+
+	public override Vector3 ReadAcceleration()
+	{
+		Vector3 result = default(Vector3);
+		AccelerationReading reading = this.ReadDataOutput();
+		result.SetX((double)reading.ub);
+		result.SetY((double)reading.uc);
+		result.SetZ((double)reading.ud);
+		// This converts raw counts to acceleration. Example: a raw value of 1000 becomes 9.8.
+		double num = 0.0098;
+		return result.Scale(num);
+	}
+
+	private IntPtr handle;
+}

@@ -1,0 +1,103 @@
+using System;
+using System.Threading;
+
+internal abstract partial class OrientationMonitorBase : MessageWindowHost, IDisposable, IOrientationSource
+{
+	/// <summary>
+	/// The starting orientation is taken from a live reading, so the sensor must be readable during
+	/// construction.
+	/// </summary>
+	public OrientationMonitorBase()
+	{
+		this.currentOrientation = this.ReadAcceleration().GetDominantDirection();
+	}
+
+	/// <summary>
+	/// A change is reported only after three consecutive readings, about one second apart, agree on
+	/// a new direction that differs from the current one. This filters out brief tilts.
+	/// </summary>
+	private void PollOrientation()
+	{
+		DeviceOrientation begin = this.currentOrientation;
+		int tries = 0;
+		for (;;)
+		{
+			try
+			{
+				DeviceOrientation last = this.ReadAcceleration().GetDominantDirection();
+				// A reading that differs from the previous one restarts the count, so flickering
+				// between directions never commits.
+				if (last != begin)
+				{
+					tries = 0;
+				}
+				begin = last;
+				if (last != this.currentOrientation)
+				{
+					tries++;
+				}
+				if (tries > 2)
+				{
+					this.currentOrientation = (begin = last);
+					tries = 0;
+					// The change is handed to the message window instead of raising the event
+					// here, so handlers run on the window's thread rather than the polling thread.
+					this.PostWakeMessage();
+				}
+			}
+			catch (Exception)
+			{
+			}
+			Thread.Sleep(1000);
+		}
+	}
+
+	public void AddOrientationChangedHandler(OrientationChangedHandler handler)
+	{
+		this.orientationChanged = (OrientationChangedHandler)Delegate.Combine(this.orientationChanged, handler);
+		// The polling thread starts whenever a handler is added, so StartThread must cope with a
+		// thread that is already running.
+		this.StartThread(new ThreadStart(this.PollOrientation));
+	}
+
+	public void RemoveOrientationChangedHandler(OrientationChangedHandler handler)
+	{
+		this.orientationChanged = (OrientationChangedHandler)Delegate.Remove(this.orientationChanged, handler);
+		// Polling stops only after the last handler has been removed.
+		if (this.orientationChanged == null)
+		{
+			this.StopThread();
+		}
+	}
+
+	/// <summary>
+	/// Reads the sensor directly and ignores the debounced state.
+	/// </summary>
+	public DeviceOrientation GetOrientation()
+	{
+		return this.ReadAcceleration().GetDominantDirection();
+	}
+
+	protected override void ReleaseResources(bool disposing)
+	{
+		base.ReleaseResources(disposing);
+		this.StopThread();
+	}
+
+	~OrientationMonitorBase()
+	{
+		this.ReleaseResources(false);
+	}
+
+	protected override void OnMessageReceived()
+	{
+		if (this.orientationChanged != null)
+		{
+			this.orientationChanged(this);
+		}
+	}
+
+	protected DeviceOrientation currentOrientation;
+
+	private OrientationChangedHandler orientationChanged;
+}

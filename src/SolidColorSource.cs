@@ -1,0 +1,26 @@
+using System;
+
+/// <summary>
+/// Brush that paints every pixel of a span with one ARGB colour, white by default.
+/// </summary>
+public sealed class SolidColorSource : Brush
+{
+    public Int32 ArgbValue = System.Drawing.Color.White.ToArgb();
+    public SolidColorSource() { }
+    public SolidColorSource(Int32 value) { this.ArgbValue = value; }
+
+    public override bool IsOpaque
+    {
+        // Reports opaque whatever the alpha of ArgbValue.
+        get { return true; }
+    }
+    public override void FillSpan(Int32 x, Int32 y, Int32[] pC, Int32 length)
+    {
+        // Writes only the first length entries of pC; x and y are ignored since the colour is
+        // constant.
+        for (Int32 i = 0; i < length; i++)
+        {
+            pC[i] = this.ArgbValue;
+        }
+    }
+}

@@ -1,0 +1,227 @@
+using System.Drawing;
+
+/// <summary>
+/// Wraps a native stroke style. Widths are stored as 16.16 fixed point, so a width of 1.5 becomes
+/// 98304.
+/// </summary>
+public sealed class StrokeStyle
+{
+	public StrokeStyle(IRenderTarget texture) : this(texture, 1f)
+	{
+	}
+
+	public StrokeStyle(Color color) : this(color, 1f)
+	{
+	}
+
+	public StrokeStyle(IRenderTarget texture, float width)
+	{
+		this.native = new NativeStrokeStyle(texture.__need648227cc34672c938d1d0(), Fixed16.FloatToFixed(width), 1, 1);
+	}
+
+	public StrokeStyle(Color color, float width)
+	{
+		this.native = new NativeStrokeStyle(color.ToArgb(), Fixed16.FloatToFixed(width), 1, 1);
+	}
+
+	private StrokeStyle(NativeStrokeStyle wrapped)
+	{
+		this.native = wrapped;
+	}
+
+	public static StrokeStyle Wrap(NativeStrokeStyle wrapped)
+	{
+		return new StrokeStyle(wrapped);
+	}
+
+	public static NativeStrokeStyle Unwrap(StrokeStyle wrapped)
+	{
+		return wrapped.native;
+	}
+
+	public IRenderTarget GetBrush()
+	{
+		// This always returns null, so GetFillKind below always reports Solid.
+		return null;
+	}
+
+	public void SetBrush(IRenderTarget texture)
+	{
+		this.native.hu = texture.__need648227cc34672c938d1d0();
+	}
+
+	/// <summary>
+	/// Returns transparent black when the source is not a solid colour.
+	/// </summary>
+	public Color GetColor()
+	{
+		if (this.native.hu is SolidColorSource)
+		{
+			return Color.FromArgb(((SolidColorSource)this.native.hu).ArgbValue);
+		}
+		return Color.FromArgb(0);
+	}
+
+	/// <summary>
+	/// This has no effect unless the current source is a solid colour.
+	/// </summary>
+	public void SetColor(Color color)
+	{
+		if (this.native.hu is SolidColorSource)
+		{
+			((SolidColorSource)this.native.hu).ArgbValue = color.ToArgb();
+		}
+	}
+
+	public LineCap GetStartCap()
+	{
+		return this.startCap;
+	}
+
+	/// <summary>
+	/// Native cap codes are 1 for flat, 2 for square, 3 for round and 4 for triangle. Any other
+	/// value is recorded but leaves the native cap unchanged.
+	/// </summary>
+	public void SetStartCap(LineCap startCap)
+	{
+		this.startCap = startCap;
+		LineCap cap = startCap;
+		if (cap != LineCap.Flat)
+		{
+			if (cap == LineCap.Square)
+			{
+				this.native.hv = 2;
+				return;
+			}
+			if (cap != LineCap.Round)
+			{
+				if (cap != LineCap.Triangle)
+				{
+					return;
+				}
+				this.native.hv = 4;
+			}
+			else
+			{
+				this.native.hv = 3;
+			}
+		}
+		else
+		{
+			this.native.hv = 1;
+		}
+	}
+
+	public LineCap GetEndCap()
+	{
+		return this.endCap;
+	}
+
+	public void SetEndCap(LineCap endCap)
+	{
+		this.endCap = endCap;
+		LineCap cap = endCap;
+		if (cap != LineCap.Flat)
+		{
+			if (cap == LineCap.Square)
+			{
+				this.native.hw = 2;
+				return;
+			}
+			if (cap != LineCap.Round)
+			{
+				if (cap != LineCap.Triangle)
+				{
+					return;
+				}
+				this.native.hw = 4;
+			}
+			else
+			{
+				this.native.hw = 3;
+			}
+		}
+		else
+		{
+			this.native.hw = 1;
+		}
+	}
+
+	public LineJoinStyle GetJoinStyle()
+	{
+		return this.joinStyle;
+	}
+
+	/// <summary>
+	/// Native join codes are 1 for miter, 2 for bevel and 3 for round. Any other value is recorded
+	/// only.
+	/// </summary>
+	public void SetJoinStyle(LineJoinStyle joinStyle)
+	{
+		this.joinStyle = joinStyle;
+		LineJoinStyle style = joinStyle;
+		if (style != LineJoinStyle.Miter)
+		{
+			if (style != LineJoinStyle.Round)
+			{
+				if (style != LineJoinStyle.Bevel)
+				{
+					return;
+				}
+				this.native.ht = 2;
+				return;
+			}
+			else
+			{
+				this.native.ht = 3;
+			}
+		}
+		else
+		{
+			this.native.ht = 1;
+		}
+	}
+
+	public FillKind GetFillKind()
+	{
+		if (this.GetBrush() is PatternFill)
+		{
+			return FillKind.Pattern;
+		}
+		return FillKind.Solid;
+	}
+
+	public AffineMatrix GetTransform()
+	{
+		return this.native.hu.es();
+	}
+
+	public void SetTransform(AffineMatrix transform)
+	{
+		this.native.hu.es(transform);
+	}
+
+	public float GetWidth()
+	{
+		return Fixed16.FixedToFloat(this.native.hs);
+	}
+
+	public void SetWidth(float width)
+	{
+		this.native.hs = Fixed16.FloatToFixed(width);
+	}
+
+	public void SetCaps(LineCap startCap, LineCap endCap)
+	{
+		this.SetStartCap(startCap);
+		this.SetEndCap(endCap);
+	}
+
+	private NativeStrokeStyle native;
+
+	private LineCap startCap;
+
+	private LineCap endCap;
+
+	private LineJoinStyle joinStyle;
+}
