@@ -266,7 +266,7 @@ public sealed class MainForm : System.Windows.Forms.Form {
     private void PressPowerButton() {
         // Asks the system to act as if the power key was pressed, and resets the ramping alarm
         // volume so the next alarm starts quiet again.
-        PowerApi.PowerPolicyNotify(PowerApi.PolicyNotification.SuspendKeyPressed, 0);
+        PowerApi.PowerPolicyNotify(PowerApi.PowerPolicyNotification.SuspendKeyPressed, 0);
         this._currentAlarmVolume = 0;
     }
 
@@ -343,7 +343,7 @@ public sealed class MainForm : System.Windows.Forms.Form {
 
         // Unattended mode and the backlight power requirements keep the device running overnight;
         // OnClosing releases them.
-        PowerApi.PowerPolicyNotify(PowerApi.PolicyNotification.UnattendedMode, -1);
+        PowerApi.PowerPolicyNotify(PowerApi.PowerPolicyNotification.UnattendedMode, -1);
         _hBL = PowerApi.SetPowerRequirement("BKL", PowerApi.DevicePowerState.D0, 1, IntPtr.Zero, 0);
         _hAHBL = PowerApi.SetPowerRequirement("AHBL", PowerApi.DevicePowerState.D0, 1, IntPtr.Zero, 0);
 
@@ -391,7 +391,7 @@ public sealed class MainForm : System.Windows.Forms.Form {
         PowerApi.ReleasePowerRequirement(_hBL);
         PowerApi.ReleasePowerRequirement(_hAHBL);
         // Unattended mode is released last, after the volume and backlight are restored.
-        PowerApi.PowerPolicyNotify(PowerApi.PolicyNotification.UnattendedMode, 0);
+        PowerApi.PowerPolicyNotify(PowerApi.PowerPolicyNotification.UnattendedMode, 0);
     }
     /// <summary>
     /// One log line per wall-clock minute: the first tick of a minute adds a line with a value of
@@ -479,10 +479,10 @@ public sealed class MainForm : System.Windows.Forms.Form {
             }
             if(Asleep > DateTime.MinValue && AlarmGiven > DateTime.MinValue) {
                 status.Append(StringResources.ReadResourceString(-156588272));
-                // Onset to alarm; TotalHours uses the hours format and Minutes the remainder
+                // Onset to alarm; the whole hours use the hours format and Minutes the remainder
                 // within the hour.
                 sleptTime = AlarmGiven.Subtract(Asleep);
-                status.Append(sleptTime.TotalHours.ToString(StringResources.ReadResourceString(-156588283)));
+                status.Append(((int)sleptTime.TotalHours).ToString(StringResources.ReadResourceString(-156588283)));
                 status.Append(StringResources.ReadResourceString(-156588275));
                 status.Append(sleptTime.Minutes.ToString(StringResources.ReadResourceString(-156588042)));
                 status.Append(StringResources.ReadResourceString(-156588033));
@@ -552,8 +552,8 @@ public sealed class MainForm : System.Windows.Forms.Form {
         saveFileDialog.Filter = "PNG File(*.png)|*.png|All File(*.*)|*.*";
         saveFileDialog.FileName = "sense-graph-" + System.DateTime.Now.ToString("yyMMdd-HHmm");
         if(saveFileDialog.ShowDialog() == DialogResult.OK && !string.IsNullOrEmpty(saveFileDialog.FileName)) {
-            // The file is written as JPEG even though the dialog offers .png.
-            GetGraphBitmap().Save(saveFileDialog.FileName, System.Drawing.Imaging.ImageFormat.Jpeg);
+            // The file is written as PNG, the format the dialog offers.
+            GetGraphBitmap().Save(saveFileDialog.FileName, System.Drawing.Imaging.ImageFormat.Png);
             MessageBox.Show("File saved to" + saveFileDialog.FileName, "Save Graph");
         }
     }

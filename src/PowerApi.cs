@@ -62,6 +62,27 @@ public sealed partial class PowerApi
     public static extern void SystemIdleTimerReset();
 
     /// <summary>
+    /// Power manager notifications sent with PowerPolicyNotify.
+    /// </summary>
+    public enum PowerPolicyNotification
+    {
+        UnattendedMode = 3,
+        SuspendKeyPressed = 4
+    }
+
+    /// <summary>
+    /// Device power states, from full on (D0) to off (D4).
+    /// </summary>
+    public enum DevicePowerState
+    {
+        D0 = 0,
+        D1 = 1,
+        D2 = 2,
+        D3 = 3,
+        D4 = 4
+    }
+
+    /// <summary>
     /// Determines if the screen is at most 240 pixels wide.
     /// </summary>
     public static bool IsSmallScreen = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width <= 240;
@@ -71,8 +92,8 @@ public sealed partial class PowerApi
     /// </summary>
     public static string GetAppDirectory()
     {
-        // CodeBase is a path, not a URI, on the Compact Framework, so GetDirectoryName can use it
-        // directly.
-        return Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+        // CodeBase is a file:// URI on the desktop framework and Mono (a plain path only on the
+        // Compact Framework), so it goes through Uri to get the local path.
+        return Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
     }
 }
