@@ -80,7 +80,7 @@ public sealed class AffineMatrix
 
 	public AffineMatrix ScaleBy(int x, int y)
 	{
-		this.SetValues(MathUtil.ef(x, this.M11), MathUtil.ef(y, this.M12), MathUtil.ef(y, this.M21), MathUtil.ef(x, this.M22), MathUtil.ef(x, this.OffsetX), MathUtil.ef(y, this.OffsetY));
+		this.SetValues(MathUtil.Multiply(x, this.M11), MathUtil.Multiply(y, this.M12), MathUtil.Multiply(y, this.M21), MathUtil.Multiply(x, this.M22), MathUtil.Multiply(x, this.OffsetX), MathUtil.Multiply(y, this.OffsetY));
 		return this;
 	}
 
@@ -89,7 +89,7 @@ public sealed class AffineMatrix
 	/// </summary>
 	public AffineMatrix Multiply(AffineMatrix other)
 	{
-		this.SetValues(MathUtil.ef(other.M11, this.M11) + MathUtil.ef(other.M22, this.M21), MathUtil.ef(other.M21, this.M22) + MathUtil.ef(other.M12, this.M12), MathUtil.ef(other.M21, this.M11) + MathUtil.ef(other.M12, this.M21), MathUtil.ef(other.M11, this.M22) + MathUtil.ef(other.M22, this.M12), MathUtil.ef(other.M11, this.OffsetX) + MathUtil.ef(other.M22, this.OffsetY) + other.OffsetX, MathUtil.ef(other.M21, this.OffsetX) + MathUtil.ef(other.M12, this.OffsetY) + other.OffsetY);
+		this.SetValues(MathUtil.Multiply(other.M11, this.M11) + MathUtil.Multiply(other.M22, this.M21), MathUtil.Multiply(other.M21, this.M22) + MathUtil.Multiply(other.M12, this.M12), MathUtil.Multiply(other.M21, this.M11) + MathUtil.Multiply(other.M12, this.M21), MathUtil.Multiply(other.M11, this.M22) + MathUtil.Multiply(other.M22, this.M12), MathUtil.Multiply(other.M11, this.OffsetX) + MathUtil.Multiply(other.M22, this.OffsetY) + other.OffsetX, MathUtil.Multiply(other.M21, this.OffsetX) + MathUtil.Multiply(other.M12, this.OffsetY) + other.OffsetY);
 		return this;
 	}
 
@@ -103,7 +103,7 @@ public sealed class AffineMatrix
 	{
 		// The determinant is the product of the diagonal terms minus the product of the shear
 		// terms, all in fixed point.
-		int result = MathUtil.ef(this.M11, this.M12) - MathUtil.ef(this.M21, this.M22);
+		int result = MathUtil.Multiply(this.M11, this.M12) - MathUtil.Multiply(this.M21, this.M22);
 		return result;
 	}
 
@@ -117,12 +117,12 @@ public sealed class AffineMatrix
 		}
 		else
 		{
-			int v00_ = MathUtil.eg(this.M12, num);
-			int v11_ = MathUtil.eg(this.M11, num);
-			int v01_ = -MathUtil.eg(this.M21, num);
-			int v10_ = -MathUtil.eg(this.M22, num);
-			int offsetx_ = MathUtil.eg(MathUtil.ef(this.OffsetY, this.M22) - MathUtil.ef(this.OffsetX, this.M12), num);
-			int offsety_ = -MathUtil.eg(MathUtil.ef(this.OffsetY, this.M11) - MathUtil.ef(this.OffsetX, this.M21), num);
+			int v00_ = MathUtil.Divide(this.M12, num);
+			int v11_ = MathUtil.Divide(this.M11, num);
+			int v01_ = -MathUtil.Divide(this.M21, num);
+			int v10_ = -MathUtil.Divide(this.M22, num);
+			int offsetx_ = MathUtil.Divide(MathUtil.Multiply(this.OffsetY, this.M22) - MathUtil.Multiply(this.OffsetX, this.M12), num);
+			int offsety_ = -MathUtil.Divide(MathUtil.Multiply(this.OffsetY, this.M11) - MathUtil.Multiply(this.OffsetX, this.M21), num);
 			this.SetValues(v00_, v11_, v01_, v10_, offsetx_, offsety_);
 		}
 		return this;

@@ -320,8 +320,8 @@ public sealed class DibBitmap : IDisposable
 
 	public void Save(string fileName)
 	{
-		// OpenOrCreate does not truncate, so a longer existing file keeps its trailing bytes.
-		System.IO.FileStream stream = new System.IO.FileStream(fileName, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write, System.IO.FileShare.Write);
+		// Create truncates, so nothing of a longer existing file is left after the bitmap.
+		System.IO.FileStream stream = new System.IO.FileStream(fileName, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.Write);
 		this.WriteToStream(stream);
 		stream.Flush();
 		stream.Close();

@@ -81,6 +81,10 @@ public sealed class DisplayController
     {
         this.Start(PathGeometry.CreatePie(x, y, width, height, startAngle, sweepAngle, true));
     }
+    public void DrawRoundedRectangle(Int32 x, Int32 y, Int32 width, Int32 height, Int32 radiusX, Int32 radiusY)
+    {
+        this.Start(RoundedRectangle(x, y, width, height, radiusX, radiusY));
+    }
     /// <summary>
     /// Strokes widen the path by the current stroke style and fill the outline with the style's own
     /// fill, so Target must be set before any Draw call or this throws.
@@ -121,6 +125,32 @@ public sealed class DisplayController
     public void FillPie(Int32 x, Int32 y, Int32 width, Int32 height, Int32 startAngle, Int32 sweepAngle)
     {
         this.StartAsync(PathGeometry.CreatePie(x, y, width, height, startAngle, sweepAngle, true));
+    }
+    public void FillRoundedRectangle(Int32 x, Int32 y, Int32 width, Int32 height, Int32 radiusX, Int32 radiusY)
+    {
+        this.StartAsync(RoundedRectangle(x, y, width, height, radiusX, radiusY));
+    }
+    /// <summary>
+    /// Like the other builders this takes the box as two corners, (x, y) and (width, height). Each
+    /// corner is a quarter ellipse of radii radiusX and radiusY, drawn as one Bezier whose handles
+    /// are 0.5523 (36195 in 16.16) of the radius long.
+    /// </summary>
+    private static PathGeometry RoundedRectangle(Int32 x, Int32 y, Int32 width, Int32 height, Int32 radiusX, Int32 radiusY)
+    {
+        Int32 handleX = (Int32)((long)radiusX * 36195 >> 16);
+        Int32 handleY = (Int32)((long)radiusY * 36195 >> 16);
+        PathGeometry path = new PathGeometry();
+        path.MoveTo(new IntPoint(x + radiusX, y));
+        path.LineTo(new IntPoint(width - radiusX, y));
+        path.BezierTo(new IntPoint(width - radiusX + handleX, y), new IntPoint(width, y + radiusY - handleY), new IntPoint(width, y + radiusY));
+        path.LineTo(new IntPoint(width, height - radiusY));
+        path.BezierTo(new IntPoint(width, height - radiusY + handleY), new IntPoint(width - radiusX + handleX, height), new IntPoint(width - radiusX, height));
+        path.LineTo(new IntPoint(x + radiusX, height));
+        path.BezierTo(new IntPoint(x + radiusX - handleX, height), new IntPoint(x, height - radiusY + handleY), new IntPoint(x, height - radiusY));
+        path.LineTo(new IntPoint(x, y + radiusY));
+        path.BezierTo(new IntPoint(x, y + radiusY - handleY), new IntPoint(x + radiusX - handleX, y), new IntPoint(x + radiusX, y));
+        path.CloseFigure();
+        return path;
     }
     /// <summary>
     /// Fills rasterize the path itself with the current brush, so PixelSource must be set first.

@@ -98,7 +98,7 @@ public sealed class DrawingSurface
 	{
 		// Only labels starting past the right or bottom edge are skipped here. Ones starting left
 		// of or above the surface are not rejected.
-		if((x > _surface.renderer.GetRight()) || (y > _surface.renderer.GetBottom())) return;
+		if((x > _surface.renderer.GetWidth()) || (y > _surface.renderer.GetHeight())) return;
 
 		System.Drawing.Size size = MeasureText(text, font);
 		// The width is padded by the text height, so text measured at 80x12 gets a 92x12 bitmap.
@@ -290,7 +290,7 @@ public sealed class DrawingSurface
 
 			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
 
-			_surface.DrawPolygon(Converter.ToFixedPoints(points), 0, points.Length - 1, 45875);
+			_surface.DrawClosedCurve(Converter.ToFixedPoints(points), 0, points.Length - 1, 45875);
 		}
 	}
 
@@ -416,7 +416,7 @@ public sealed class DrawingSurface
 
 			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
 
-			_surface.DrawClosedCurve(Converter.ToFixedPoints(points));
+			_surface.DrawPolygon(Converter.ToFixedPoints(points));
 		}
 	}
 
@@ -428,7 +428,7 @@ public sealed class DrawingSurface
 
 			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
 
-			_surface.DrawClosedBeziers(Converter.ToFixedPoints(points));
+			_surface.DrawPolyline(Converter.ToFixedPoints(points));
 		}
 	}
 
@@ -450,7 +450,7 @@ public sealed class DrawingSurface
 
 			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
 
-			_surface.FillRectangle(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y), Fixed16.FloatToFixed(x + width), Fixed16.FloatToFixed(y + height));
+			_surface.DrawEllipse(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y), Fixed16.FloatToFixed(x + width), Fixed16.FloatToFixed(y + height));
 		}
 	}
 
@@ -467,7 +467,7 @@ public sealed class DrawingSurface
 
 			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
 
-			_surface.FillRoundedRectangle(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y), Fixed16.FloatToFixed(x + width), Fixed16.FloatToFixed(y + height), Fixed16.FloatToFixed(radiusX), Fixed16.FloatToFixed(radiusY));
+			_surface.DrawRoundedRectangle(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y), Fixed16.FloatToFixed(x + width), Fixed16.FloatToFixed(y + height), Fixed16.FloatToFixed(radiusX), Fixed16.FloatToFixed(radiusY));
 		}
 	}
 
@@ -504,7 +504,7 @@ public sealed class DrawingSurface
 
 			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
 
-			_surface.PaintPolygon(Converter.ToFixedPoints(points), 0, points.Length - 1, 65536);
+			_surface.FillClosedCurve(Converter.ToFixedPoints(points), 0, points.Length - 1, 65536);
 		}
 	}
     
@@ -526,7 +526,7 @@ public sealed class DrawingSurface
 
 			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
 
-			_surface.OutlineRectangle(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y), Fixed16.FloatToFixed(x + width), Fixed16.FloatToFixed(y + height));
+			_surface.FillEllipse(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y), Fixed16.FloatToFixed(x + width), Fixed16.FloatToFixed(y + height));
 		}
 	}
 
@@ -567,7 +567,7 @@ public sealed class DrawingSurface
 
 			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
 
-			_surface.OutlinePie(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y), Fixed16.FloatToFixed(x + width), Fixed16.FloatToFixed(y + height), MathUtil.ToAngle(Fixed16.FloatToFixed(arcStartAngle)), MathUtil.ToAngle(Fixed16.FloatToFixed(sweepAngle)));
+			_surface.FillPie(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y), Fixed16.FloatToFixed(x + width), Fixed16.FloatToFixed(y + height), MathUtil.ToAngle(Fixed16.FloatToFixed(arcStartAngle)), MathUtil.ToAngle(Fixed16.FloatToFixed(sweepAngle)));
 		}
 	}
 
@@ -579,7 +579,7 @@ public sealed class DrawingSurface
 
 			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
 
-			_surface.PaintBeziers(Converter.ToFixedPoints(points));
+			_surface.FillPolygon(Converter.ToFixedPoints(points));
 		}
 	}
 
@@ -596,7 +596,7 @@ public sealed class DrawingSurface
 
 			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
 
-			_surface.PaintRoundedRectangle(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y), Fixed16.FloatToFixed(x + width), Fixed16.FloatToFixed(y + height), Fixed16.FloatToFixed(radiusX), Fixed16.FloatToFixed(radiusY));
+			_surface.FillRoundedRectangle(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y), Fixed16.FloatToFixed(x + width), Fixed16.FloatToFixed(y + height), Fixed16.FloatToFixed(radiusX), Fixed16.FloatToFixed(radiusY));
 		}
 	}
 
@@ -623,7 +623,7 @@ public sealed class DrawingSurface
 
 			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
 
-			_surface.PaintRectangle(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y), Fixed16.FloatToFixed(x + width), Fixed16.FloatToFixed(y + height));
+			_surface.FillRectangle(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y), Fixed16.FloatToFixed(x + width), Fixed16.FloatToFixed(y + height));
 		}
 	}
 
@@ -699,20 +699,20 @@ public sealed class DrawingSurface
 		_matrix.Rotate(angle);
 	}
 	
-	public void Translate(float scaleX, float scaleY)
-	{
-		if(_matrix == null)
-		    _matrix = new TransformMatrix();
-
-		_matrix.Scale(scaleX, scaleY);
-	}
-	
-	public void Scale(float offsetX, float offsetY)
+	public void Translate(float offsetX, float offsetY)
 	{
 		if(_matrix == null)
 		    _matrix = new TransformMatrix();
 
 		_matrix.Translate(offsetX, offsetY);
+	}
+	
+	public void Scale(float scaleX, float scaleY)
+	{
+		if(_matrix == null)
+		    _matrix = new TransformMatrix();
+
+		_matrix.Scale(scaleX, scaleY);
 	}
 
 	/// <summary>
@@ -743,6 +743,22 @@ public sealed class DrawingSurface
 			// Both arrays have bounds.Width + bounds.Height entries; bounds of 92x12 give 104.
 			PreFixX = new int[(bounds.Width + bounds.Height)];
 			PreFixY = new int[(bounds.Width + bounds.Height)];
+		}
+
+		/// <summary>
+		/// Each pixel takes the brush's colour, its alpha scaled by how dark the text bitmap is
+		/// there: full on black text, none on the white around it.
+		/// </summary>
+		protected override void FillSpan(AffineMatrix map, int x, int y, int[] destination, int length)
+		{
+			base.FillSpan(map, x, y, destination, length);
+			int[] colors = new int[length];
+			brush.FillSpan(x, y, colors, length);
+			for(int i = 0; i < length; i++)
+			{
+				int ink = 255 - ((destination[i] >> 8) & 255);
+				destination[i] = (((colors[i] >> 24) & 255) * ink / 255) << 24 | (colors[i] & 16777215);
+			}
 		}
 	}
 }

@@ -90,6 +90,7 @@ public sealed class FixedPoint
         }
         else
         {
+            Boolean negativeText = S.TrimStart().StartsWith("-");
             v = Int64.Parse(S.Substring(0, D)) << 24;
             S = S.Substring(D + 1);
             // The fraction is padded and cut to exactly eight digits, so "1.5" becomes 50000000
@@ -100,9 +101,9 @@ public sealed class FixedPoint
             // Scales eight decimal digits into 24 bits: 50000000 << 24 / 10^8 = 8388608, which is
             // 0.5.
             Z = (Z << 24) / 100000000;
-            // A negative integer part has the fraction subtracted, so "-1.5" gives -(1.5). "-0.5"
-            // parses its integer part as 0 and so comes out positive.
-            if (v < 0)
+            // A negative number has the fraction subtracted, so "-1.5" gives -(1.5). The sign is
+            // checked on the text, because "-0.5" has an integer part of 0.
+            if (v < 0 || negativeText)
             {
                 v -= Z;
             }

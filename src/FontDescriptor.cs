@@ -2,9 +2,9 @@ using System.Runtime.InteropServices;
 
 /// <summary>
 /// Sequential layout keeps the field order that native code relies on when it reads this class as a
-/// font description block.
+/// font description block (LOGFONT, Unicode face name of 32 characters).
 /// </summary>
-[StructLayout(LayoutKind.Sequential)]
+[StructLayout(LayoutKind.Sequential, CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
 public sealed class FontDescriptor
 {
 	public int Height;
@@ -33,5 +33,6 @@ public sealed class FontDescriptor
 
 	public byte PitchAndFamily;
 
+	[MarshalAs(UnmanagedType.ByValArray, SizeConst = 32)]
 	public char[] FaceName;
 }

@@ -19,7 +19,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			return NativeCe.CreateFontIndirect(p);
+			return NativeGdi.CreateFontIndirect(p);
 		}
 		return NativeDesktop.CreateFontIndirect(p);
 	}
@@ -28,7 +28,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			return NativeCe.SetTextColor(hDC, color);
+			return NativeGdi.SetTextColor(hDC, color);
 		}
 		return NativeDesktop.SetTextColor(hDC, color);
 	}
@@ -38,7 +38,7 @@ public sealed class GdiDispatch
 		if(_isCE)
 		{
 			// Passes the string length explicitly, so a null string throws here.
-			return NativeCe.DrawText(hDC, lpStr, lpStr.Length, ref r, (uint)flags);
+			return NativeGdi.DrawText(hDC, lpStr, lpStr.Length, ref r, (uint)flags);
 		}
 		return NativeDesktop.DrawText(hDC, lpStr, lpStr.Length, ref r, (uint)flags);
 	}
@@ -47,7 +47,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			NativeCe.MemCopy(dst, src, size);
+			NativeGdi.MemCopy(dst, src, size);
 		}
 		else
 		{
@@ -59,7 +59,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			return NativeCe.LocalAlloc(u, size);
+			return NativeGdi.LocalAlloc(u, size);
 		}
 		return NativeDesktop.LocalAlloc(u, size);
 	}
@@ -68,7 +68,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			NativeCe.LocalFree(p);
+			NativeGdi.LocalFree(p);
 		}
 		else
 		{
@@ -80,7 +80,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			return NativeCe.DeleteObject(p);
+			return NativeGdi.DeleteObject(p);
 		} 
 		return NativeDesktop.DeleteObject(p);
 	}
@@ -89,7 +89,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			return NativeCe.SelectObject(p, p2);
+			return NativeGdi.SelectObject(p, p2);
 		}
 		return NativeDesktop.SelectObject(p, p2);
 	}
@@ -98,7 +98,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			return NativeCe.GetObject(p, i, ref o);
+			return NativeGdi.GetObject(p, i, ref o);
 		}
 
 		return NativeDesktop.GetObject(p, i, ref o);
@@ -109,7 +109,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			return NativeCe.LoadBitmapFile(file);
+			return NativeGdi.LoadBitmapFile(file);
 		}
 		return NativeDesktop.LoadBitmapFile(file);
 	}
@@ -118,7 +118,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			return NativeCe.CreateDIBSection(p, lastError, u1, buf, p2, u2);
+			return NativeGdi.CreateDIBSection(p, lastError, u1, buf, p2, u2);
 		}
 		return NativeDesktop.CreateDIBSection(p, lastError, u1, buf, p2, u2);
 	}
@@ -127,7 +127,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			return NativeCe.CreateCompatibleBitmap(p, width, height);
+			return NativeGdi.CreateCompatibleBitmap(p, width, height);
 		}
 		return NativeDesktop.CreateCompatibleBitmap(p, width, height);
 	}
@@ -136,7 +136,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			return NativeCe.BitBlt(hDc, x, y, nWidth, nHeight, hSrcDC, xSrc, ySrc, dwRop);
+			return NativeGdi.BitBlt(hDc, x, y, nWidth, nHeight, hSrcDC, xSrc, ySrc, dwRop);
 		}
 		return NativeDesktop.BitBlt(hDc, x, y, nWidth, nHeight, hSrcDC, xSrc, ySrc, dwRop);
 	}
@@ -145,7 +145,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			return NativeCe.StretchBlt(hDc, x, y, width, height, hSrcDC, xSrc, ySrc, nSrcWidth, nSrcHeight, dwRop);
+			return NativeGdi.StretchBlt(hDc, x, y, width, height, hSrcDC, xSrc, ySrc, nSrcWidth, nSrcHeight, dwRop);
 		}
 		return NativeDesktop.StretchBlt(hDc, x, y, width, height, hSrcDC, xSrc, ySrc, nSrcWidth, nSrcHeight, dwRop);
 	}
@@ -154,7 +154,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			return NativeCe.GetDeviceCaps(hDC, i);
+			return NativeGdi.GetDeviceCaps(hDC, i);
 		}
 		return NativeDesktop.GetDeviceCaps(hDC, i);
 	}
@@ -163,7 +163,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			return NativeCe.SetBkColor(hDC, c);
+			return NativeGdi.SetBkColor(hDC, c);
 		}
 		return NativeDesktop.SetBkColor(hDC, c);
 	}
@@ -172,7 +172,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			return NativeCe.SetBkMode(hDC, mode);
+			return NativeGdi.SetBkMode(hDC, mode);
 		}
 		return NativeDesktop.SetBkMode(hDC, mode);
 	}
@@ -181,7 +181,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			return NativeCe.GetLastError();
+			return NativeGdi.GetLastError();
 		}
 		return NativeDesktop.GetLastError();
 	}
@@ -190,7 +190,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			return NativeCe.GetCapture();
+			return NativeGdi.GetCapture();
 		}
 		return NativeDesktop.GetCapture();
 	}
@@ -199,7 +199,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			return NativeCe.GetActiveWindow();
+			return NativeGdi.GetActiveWindow();
 		}
 		return NativeDesktop.GetActiveWindow();
 	}
@@ -208,7 +208,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			return NativeCe.GetDC(hwnd);
+			return NativeGdi.GetDC(hwnd);
 		}
 		return NativeDesktop.GetDC(hwnd);
 	}
@@ -217,7 +217,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			NativeCe.ReleaseDC(hwnd);
+			NativeGdi.ReleaseDC(hwnd);
 		}
 		else
 		{
@@ -229,7 +229,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			return NativeCe.ReleaseDC(hwnd, hDC);
+			return NativeGdi.ReleaseDC(hwnd, hDC);
 		}
 		return NativeDesktop.ReleaseDC(hwnd, hDC);
 	}
@@ -238,7 +238,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			return NativeCe.CreateCompatibleDC(hdc);
+			return NativeGdi.CreateCompatibleDC(hdc);
 		}
 		return NativeDesktop.CreateCompatibleDC(hdc);
 	}
@@ -247,7 +247,7 @@ public sealed class GdiDispatch
 	{
 		if(_isCE)
 		{
-			return NativeCe.DeleteDC(hdc);
+			return NativeGdi.DeleteDC(hdc);
 		}
 		return NativeDesktop.DeleteDC(hdc);
 	}

@@ -65,14 +65,14 @@ public class GradientFill : IRenderTarget
 	/// Builds the native ramp once and caches it; SetGradient clears the cache, but later changes
 	/// to the blend or transform are not picked up until then.
 	/// </summary>
-	public Brush GetNativeBrush()
+	public Brush GetBrush()
 	{
 		if (this.nativeBrush == null)
 		{
 			RectangleValues bounds = Converter.ToRectangleValues(this.rectangle);
 			// The angle goes through 16.16 fixed point before conversion, so 45f becomes 45 *
 			// 65536 = 2949120.
-			this.nativeBrush = new GradientRamp(bounds.GetX(), bounds.GetY(), bounds.GetWidth(), bounds.GetHeight(), MathUtil.ToAngle(Fixed16.FloatToFixed(this.angle)), this.GetSegmentCount());
+			this.nativeBrush = new GradientRamp(bounds.GetX(), bounds.GetY(), bounds.GetX() + bounds.GetWidth(), bounds.GetY() + bounds.GetHeight(), MathUtil.ToAngle(Fixed16.FloatToFixed(this.angle)), this.GetSegmentCount());
 			float[] positions = this.GetBlend().GetOffsets();
 			Color[] stopColors = this.GetBlend().GetColors();
 			// Offsets and colours are read by the same index, so the blend must hold at least as

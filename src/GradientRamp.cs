@@ -28,12 +28,12 @@ public sealed class GradientRamp : Brush
         this.ep.Translate(-(x0 + x1) / 2, -(y0 + y1) / 2);
         this.ep.SetRotation(-angle);
         this.gradientType = linearGradientType;
-        int halfWidth = MathUtil.em(MathUtil.eg(this.spaceMap.__nc7c815c7536f1e9658c16f25(), ((this.spaceMap.__n9787b41979e9959ea649de90() == 0) ? 1 : this.spaceMap.__n9787b41979e9959ea649de90())));
-        int diagonal = IntPoint.Hypot(this.spaceMap.__nc7c815c7536f1e9658c16f25(), this.spaceMap.__n9787b41979e9959ea649de90());
-        this.gradientLength = MathUtil.ef(diagonal, MathUtil.ee(MathUtil.ed(MathUtil.ek(angle - halfWidth)), MathUtil.ed(MathUtil.ek(angle + halfWidth))));
+        int halfWidth = MathUtil.em(MathUtil.Divide(this.spaceMap.GetHeight(), ((this.spaceMap.GetWidth() == 0) ? 1 : this.spaceMap.GetWidth())));
+        int diagonal = IntPoint.Hypot(this.spaceMap.GetHeight(), this.spaceMap.GetWidth());
+        this.gradientLength = MathUtil.Multiply(diagonal, MathUtil.Max(MathUtil.Abs(MathUtil.ek(angle - halfWidth)), MathUtil.Abs(MathUtil.ek(angle + halfWidth))));
     }
 
-    public override bool IsReversed()
+    public override bool IsSolid()
     {
         return false;
     }
@@ -162,7 +162,7 @@ public sealed class GradientRamp : Brush
         }
         // Radial mode uses the distance from the origin, relative to half the ramp length, for
         // every pixel.
-        this.position = MathUtil.eg(IntPoint.Hypot(start.X, start.Y), this.gradientLength >> 1);
+        this.position = MathUtil.Divide(IntPoint.Hypot(start.X, start.Y), this.gradientLength >> 1);
         index = this.position >> 6;
         destination[0] = this.colorTable[(index < 0) ? 0 : ((index > 1023) ? 1023 : index)];
         if (count > 1)
@@ -173,7 +173,7 @@ public sealed class GradientRamp : Brush
             int currentY = start.Y + stepY;
             for (int i = 1; i < count; i++)
             {
-                this.position = MathUtil.eg(IntPoint.Hypot(currentX, currentY), this.gradientLength >> 1);
+                this.position = MathUtil.Divide(IntPoint.Hypot(currentX, currentY), this.gradientLength >> 1);
                 index = this.position >> 6;
                 destination[i] = this.colorTable[(index < 0) ? 0 : ((index > 1023) ? 1023 : index)];
                 currentX += stepX;

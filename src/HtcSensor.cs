@@ -28,7 +28,7 @@ internal sealed class HtcSensor : PowerMonitorBase
 		return result;
 	}
 
-	public override double GetLevel()
+	public override double ReadLevel()
 	{
 		// This scales the raw reading linearly. Example: tw = 3600 gives about 3.63.
 		return (double)this.ReadDataOutput().tw / 3600.0 * 3.6298076923076925;

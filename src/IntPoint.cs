@@ -48,7 +48,7 @@ public sealed class IntPoint
 	}
 
 	/// <summary>
-	/// Matrix entries and offsets are 16.16 fixed point while the point is whole units; each
+	/// Matrix entries, offsets and the point are all 16.16 fixed point; each
 	/// product is done in 64 bits and shifted back. For example X = 10 with M11 = 65536 gives
 	/// 655360 &gt;&gt; 16 = 10. The point is changed in place.
 	/// </summary>

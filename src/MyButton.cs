@@ -34,7 +34,7 @@ public class MyButton : System.Windows.Forms.Control {
         StringFormat format = new StringFormat();
         format.Alignment = StringAlignment.Center;
         format.LineAlignment = StringAlignment.Center;
-        using(Brush brush = new SolidBrush(Enabled ? ForeColor : SystemColors.GrayText)) {
+        using(SolidBrush brush = new SolidBrush(Enabled ? ForeColor : SystemColors.GrayText)) {
             e.Graphics.DrawString(Text, Font, brush, ClientRectangle, format);
         }
         base.OnPaint(e);

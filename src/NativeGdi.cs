@@ -22,10 +22,10 @@ public sealed class NativeGdi
 	public static extern int DrawText(IntPtr hdc, string str, int len, IntPtr pRect, uint flags);
 
 	[DllImport("coredll", EntryPoint = "DrawText")]
-	public static extern int DrawText(IntPtr hdc, string str, int len, ref NativeRect2 pRect, uint flags);
+	public static extern int DrawText(IntPtr hdc, string str, int len, ref NativeRect pRect, uint flags);
 
 	[DllImport("coredll", EntryPoint = "ExtTextOut")]
-	public static extern int ExtTextOut(IntPtr hdc, int x, int y, uint flags, ref NativeRect2 pRect, string str, int pDxs_len, int[] pDxs);
+	public static extern int ExtTextOut(IntPtr hdc, int x, int y, uint flags, ref NativeRect pRect, string str, int pDxs_len, int[] pDxs);
 
 	[DllImport("coredll.dll", EntryPoint = "GetTextMetrics")]
 	public static extern int GetTextMetrics(IntPtr hdc, ref TextMetricsData tm);
@@ -46,7 +46,19 @@ public sealed class NativeGdi
 	public static extern int GetLastError();
 
 	[DllImport("coredll.dll", EntryPoint = "memcpy")]
-	public unsafe static extern void memcpy(byte* Destination, byte* Source, int Length);
+	public unsafe static extern void MemCopy(byte* Destination, byte* Source, int Length);
+
+	[DllImport("coredll.dll", EntryPoint = "LocalAlloc")]
+	public static extern IntPtr LocalAlloc(int flags, int size);
+
+	[DllImport("coredll.dll", EntryPoint = "LocalFree")]
+	public static extern IntPtr LocalFree(IntPtr hMem);
+
+	[DllImport("coredll.dll", EntryPoint = "GetDeviceCaps")]
+	public static extern int GetDeviceCaps(IntPtr hdc, int index);
+
+	[DllImport("coredll.dll", EntryPoint = "GetActiveWindow")]
+	public static extern IntPtr GetActiveWindow();
 
 	[DllImport("coredll.dll", EntryPoint = "GetCapture")]
 	public static extern IntPtr GetCapture();
@@ -82,7 +94,7 @@ public sealed class NativeGdi
 	public static extern int StretchBlt(IntPtr hdcDest, int nXDest, int nYDest, int nWidth, int nHeight, IntPtr hdcSrc, int nXSrc, int nYSrc, int wSrc, int hSrc, uint dwRop);
 
 	[DllImport("coredll.dll", EntryPoint = "GetObject")]
-	public static extern int GetObject(IntPtr hgdiobj, int cbBuffer, ref BitmapInfo2 lpvObject);
+	public static extern int GetObject(IntPtr hgdiobj, int cbBuffer, ref BitmapInfo lpvObject);
 
 	[DllImport("coredll.dll", EntryPoint = "CreateDIBSection")]
 	public static extern IntPtr CreateDIBSection(IntPtr hdc, IntPtr bmi, uint usage, ref IntPtr lplpBits, IntPtr hSection, uint dwOffset);
@@ -94,7 +106,7 @@ public sealed class NativeGdi
 	/// Tries the shell loader first and falls back to the image loader only when it returns a null
 	/// handle.
 	/// </summary>
-	public static IntPtr LoadBitmap(string fileName)
+	public static IntPtr LoadBitmapFile(string fileName)
 	{
 		IntPtr bitmap = NativeGdi.LoadDIBitmap(fileName);
 		if (!(bitmap != IntPtr.Zero))

@@ -26,8 +26,7 @@ internal sealed class NativeOrientationSensor : OrientationMonitorBase
 	protected override void ReleaseResources(bool disposing)
 	{
 		base.ReleaseResources(disposing);
-		// Zeroing the handle after closing it prevents a double close when release runs from both
-		// Dispose and the finalizer.
+		// Zeroing the handle after closing it makes a repeated release harmless.
 		if (this.handle != IntPtr.Zero)
 		{
 			HtcSensorNative.HTCSensorClose(this.handle);
@@ -63,7 +62,7 @@ internal sealed class NativeOrientationSensor : OrientationMonitorBase
 		return new NativeOrientationSensor(handle);
 	}
 
-	public override Vector3 ReadAcceleration()
+	public override Vector3 GetAcceleration()
 	{
 		Vector3 result = default(Vector3);
 		AccelerationReading reading = this.ReadDataOutput();

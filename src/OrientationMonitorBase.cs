@@ -9,7 +9,7 @@ internal abstract partial class OrientationMonitorBase : MessageWindowHost, IDis
 	/// </summary>
 	public OrientationMonitorBase()
 	{
-		this.currentOrientation = this.ReadAcceleration().GetDominantDirection();
+		this.currentOrientation = this.GetAcceleration().GetDominantDirection();
 	}
 
 	/// <summary>
@@ -24,7 +24,7 @@ internal abstract partial class OrientationMonitorBase : MessageWindowHost, IDis
 		{
 			try
 			{
-				DeviceOrientation last = this.ReadAcceleration().GetDominantDirection();
+				DeviceOrientation last = this.GetAcceleration().GetDominantDirection();
 				// A reading that differs from the previous one restarts the count, so flickering
 				// between directions never commits.
 				if (last != begin)
@@ -70,23 +70,20 @@ internal abstract partial class OrientationMonitorBase : MessageWindowHost, IDis
 		}
 	}
 
+	public abstract Vector3 GetAcceleration();
+
 	/// <summary>
 	/// Reads the sensor directly and ignores the debounced state.
 	/// </summary>
 	public DeviceOrientation GetOrientation()
 	{
-		return this.ReadAcceleration().GetDominantDirection();
+		return this.GetAcceleration().GetDominantDirection();
 	}
 
 	protected override void ReleaseResources(bool disposing)
 	{
 		base.ReleaseResources(disposing);
 		this.StopThread();
-	}
-
-	~OrientationMonitorBase()
-	{
-		this.ReleaseResources(false);
 	}
 
 	protected override void OnMessageReceived()

@@ -40,7 +40,7 @@ internal sealed class OutlineBuilder : PathBuilder
 
 	/// <summary>
 	/// The start cap points back along the first segment (firstEnd to firstStart). The end cap
-	/// points along the last segment (previousPoint to currentPoint). Nothing is added once Close
+	/// points along the last segment (previousPoint to currentPoint). Nothing is added once ClosePath
 	/// has set isFinished.
 	/// </summary>
 	private void AddCaps()
@@ -88,7 +88,7 @@ internal sealed class OutlineBuilder : PathBuilder
 		int dy = to.Y - from.Y;
 		int length = IntPoint.Hypot(dx, dy);
 		IntPoint[] shape;
-		// Cap 4 uses only one point of RoundCapPoints, cap 2 all of them, and any other value the
+		// Cap 4 uses only one point of RoundCapPoints, cap 3 all of them, and any other value the
 		// square shape.
 		if(cap == 4)
 		{
@@ -96,7 +96,7 @@ internal sealed class OutlineBuilder : PathBuilder
 		}
 		else
 		{
-			shape = cap == 2 ? PathGeometry.RoundCapPoints : PathGeometry.SquareCapPoints;
+			shape = cap == 3 ? PathGeometry.RoundCapPoints : PathGeometry.SquareCapPoints;
 		}
 		// The direction is scaled to halfWidth, so the cap shape is laid out in units of the half
 		// width around 'to'.
@@ -167,7 +167,7 @@ internal sealed class OutlineBuilder : PathBuilder
 		{
 			this.outline.MoveTo(startHit ? startCross : endCross);
 			this.outline.LineTo(startHit ? nextCorner : previousCorner);
-			// Join 1 adds the other crossing as an extra corner. Join 2 adds a cap of shape 2 at
+			// Join 1 adds the other crossing as an extra corner. Join 3 adds a cap of shape 3 at
 			// the corner as well.
 			if(this.lineJoin == 1)
 			{
@@ -175,9 +175,9 @@ internal sealed class OutlineBuilder : PathBuilder
 			}
 			this.outline.LineTo(startHit ? previousCorner : nextCorner);
 			this.outline.CloseFigure();
-			if(this.lineJoin == 2)
+			if(this.lineJoin == 3)
 			{
-				this.AddCap(endHit ? endCross : startCross, corner, 2);
+				this.AddCap(endHit ? endCross : startCross, corner, 3);
 			}
 		}
 	}
@@ -246,7 +246,7 @@ internal sealed class OutlineBuilder : PathBuilder
 		this.EndCurve(control1, control2, end);
 	}
 
-	public override void Close()
+	public override void ClosePath()
 	{
 		this.isFinished = true;
 		if(this.firstStart != null && this.firstEnd != null && this.previousPoint != null && this.currentPoint != null)

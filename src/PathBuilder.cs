@@ -29,7 +29,7 @@ public class PathBuilder : PathVisitor
         pathOpen = false;
     }
 
-    public virtual void Flush()
+    public virtual void Finish()
     {
     }
 

@@ -115,15 +115,17 @@ public sealed class PathRasterizer : PathBuilder
         geometry.Accept(this);
         RadixSort(edges, sortBuffer, edgeCount);
         this.brush = brush;
+        AffineMatrix brushTransform = brush.GetTransform();
 
         if (matrix != null)
         {
-            // The brush is transformed in place, so the same brush object keeps the matrix after
-            // this call returns.
+            // The brush is transformed in place for this fill and gets its own transform back
+            // below, so a brush used again is not transformed twice.
             this.brush.Transform(matrix);
         }
 
         PaintEdges();
+        this.brush.SetTransform(brushTransform);
         this.brush = null;
     }
 
@@ -261,7 +263,7 @@ public sealed class PathRasterizer : PathBuilder
 
         if (isSolid)
         {
-            brush.GetColors(0, 0, rgb, 1);
+            brush.FillSpan(0, 0, rgb, 1);
             solidColor = rgb[0];
         }
 
@@ -314,7 +316,7 @@ public sealed class PathRasterizer : PathBuilder
                         }
                         else
                         {
-                            brush.GetColors(currentX, currentY, rgb, 1);
+                            brush.FillSpan(currentX, currentY, rgb, 1);
                             imagePaletteRgb = rgb[0];
                         }
 
@@ -426,7 +428,7 @@ public sealed class PathRasterizer : PathBuilder
             return;
         }
 
-        brush.GetColors(lastId, v0, rgb, v1);
+        brush.FillSpan(lastId, v0, rgb, v1);
 
         for (int s = 0; s < v1; s++)
         {

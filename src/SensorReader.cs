@@ -43,7 +43,7 @@ internal sealed class SensorReader : OrientationMonitorBase
 		}
 	}
 
-	public override Vector3 ReadAcceleration()
+	public override Vector3 GetAcceleration()
 	{
 		int[] array = new int[3];
 		int code = 1015;

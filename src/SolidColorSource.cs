@@ -9,10 +9,10 @@ public sealed class SolidColorSource : Brush
     public SolidColorSource() { }
     public SolidColorSource(Int32 value) { this.ArgbValue = value; }
 
-    public override bool IsOpaque
+    public override bool IsSolid()
     {
-        // Reports opaque whatever the alpha of ArgbValue.
-        get { return true; }
+        // One colour whatever the alpha of ArgbValue.
+        return true;
     }
     public override void FillSpan(Int32 x, Int32 y, Int32[] pC, Int32 length)
     {

@@ -16,7 +16,7 @@ public sealed class StrokeStyle
 
 	public StrokeStyle(IRenderTarget texture, float width)
 	{
-		this.native = new NativeStrokeStyle(texture.__need648227cc34672c938d1d0(), Fixed16.FloatToFixed(width), 1, 1);
+		this.native = new NativeStrokeStyle(texture.GetBrush(), Fixed16.FloatToFixed(width), 1, 1);
 	}
 
 	public StrokeStyle(Color color, float width)
@@ -47,7 +47,7 @@ public sealed class StrokeStyle
 
 	public void SetBrush(IRenderTarget texture)
 	{
-		this.native.hu = texture.__need648227cc34672c938d1d0();
+		this.native.Fill = texture.GetBrush();
 	}
 
 	/// <summary>
@@ -55,9 +55,9 @@ public sealed class StrokeStyle
 	/// </summary>
 	public Color GetColor()
 	{
-		if (this.native.hu is SolidColorSource)
+		if (this.native.Fill is SolidColorSource)
 		{
-			return Color.FromArgb(((SolidColorSource)this.native.hu).ArgbValue);
+			return Color.FromArgb(((SolidColorSource)this.native.Fill).ArgbValue);
 		}
 		return Color.FromArgb(0);
 	}
@@ -67,9 +67,9 @@ public sealed class StrokeStyle
 	/// </summary>
 	public void SetColor(Color color)
 	{
-		if (this.native.hu is SolidColorSource)
+		if (this.native.Fill is SolidColorSource)
 		{
-			((SolidColorSource)this.native.hu).ArgbValue = color.ToArgb();
+			((SolidColorSource)this.native.Fill).ArgbValue = color.ToArgb();
 		}
 	}
 
@@ -90,7 +90,7 @@ public sealed class StrokeStyle
 		{
 			if (cap == LineCap.Square)
 			{
-				this.native.hv = 2;
+				this.native.StartCap = 2;
 				return;
 			}
 			if (cap != LineCap.Round)
@@ -99,16 +99,16 @@ public sealed class StrokeStyle
 				{
 					return;
 				}
-				this.native.hv = 4;
+				this.native.StartCap = 4;
 			}
 			else
 			{
-				this.native.hv = 3;
+				this.native.StartCap = 3;
 			}
 		}
 		else
 		{
-			this.native.hv = 1;
+			this.native.StartCap = 1;
 		}
 	}
 
@@ -125,7 +125,7 @@ public sealed class StrokeStyle
 		{
 			if (cap == LineCap.Square)
 			{
-				this.native.hw = 2;
+				this.native.EndCap = 2;
 				return;
 			}
 			if (cap != LineCap.Round)
@@ -134,16 +134,16 @@ public sealed class StrokeStyle
 				{
 					return;
 				}
-				this.native.hw = 4;
+				this.native.EndCap = 4;
 			}
 			else
 			{
-				this.native.hw = 3;
+				this.native.EndCap = 3;
 			}
 		}
 		else
 		{
-			this.native.hw = 1;
+			this.native.EndCap = 1;
 		}
 	}
 
@@ -168,17 +168,17 @@ public sealed class StrokeStyle
 				{
 					return;
 				}
-				this.native.ht = 2;
+				this.native.LineJoin = 2;
 				return;
 			}
 			else
 			{
-				this.native.ht = 3;
+				this.native.LineJoin = 3;
 			}
 		}
 		else
 		{
-			this.native.ht = 1;
+			this.native.LineJoin = 1;
 		}
 	}
 
@@ -193,22 +193,22 @@ public sealed class StrokeStyle
 
 	public AffineMatrix GetTransform()
 	{
-		return this.native.hu.es();
+		return this.native.Fill.GetTransform();
 	}
 
 	public void SetTransform(AffineMatrix transform)
 	{
-		this.native.hu.es(transform);
+		this.native.Fill.SetTransform(transform);
 	}
 
 	public float GetWidth()
 	{
-		return Fixed16.FixedToFloat(this.native.hs);
+		return Fixed16.FixedToFloat(this.native.Width);
 	}
 
 	public void SetWidth(float width)
 	{
-		this.native.hs = Fixed16.FloatToFixed(width);
+		this.native.Width = Fixed16.FloatToFixed(width);
 	}
 
 	public void SetCaps(LineCap startCap, LineCap endCap)

@@ -55,12 +55,12 @@ public sealed class TransformMatrix
 
 	public bool IsInvertible() 
 	{
-		return (matrix != null && matrix.IsIdentity());
+		return (matrix != null && matrix.IsInvertible());
 	}
 
 	public bool IsIdentity()
 	{
-		return (matrix != null && matrix.IsInvertible());
+		return (matrix != null && matrix.IsIdentity());
 	}
 
 	/// <summary> 
@@ -237,7 +237,7 @@ public sealed class TransformMatrix
 
 	public void TransformPoints(Point[] pts)
 	{
-		IntPoint[] copy = Converter.ToIntPoints(pts);
+		IntPoint[] copy = Converter.ToFixedPoints(pts);
 		for (int i = 0; i < pts.Length; i++)
 		{
 			// Transform returns 'this'

@@ -1,0 +1,14 @@
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// What HTCSensorGetDataOutput fills for the tilt sensor: raw counts along X, Y and Z.
+/// </summary>
+[StructLayout(LayoutKind.Sequential)]
+internal struct AccelerationReading
+{
+	public int ub;
+
+	public int uc;
+
+	public int ud;
+}

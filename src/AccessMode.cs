@@ -1,0 +1,7 @@
+/// <summary>
+/// CreateFile's creation disposition.
+/// </summary>
+internal enum AccessMode
+{
+    OpenExisting = 3
+}

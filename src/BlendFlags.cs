@@ -1,0 +1,9 @@
+/// <summary>
+/// Order in which a matrix operation is combined with an existing transform: Prepend applies the
+/// new operation first, Append after it.
+/// </summary>
+public enum BlendFlags
+{
+    Prepend,
+    Append
+}

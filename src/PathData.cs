@@ -1,0 +1,8 @@
+/// <summary>
+/// A path built by the caller (through Geometry's MoveTo, LineTo, BezierTo and CloseFigure, in 16.16
+/// fixed point) for DrawingSurface.DrawPath and DrawShapePath.
+/// </summary>
+public sealed class PathData
+{
+	public readonly PathGeometry Geometry = new PathGeometry();
+}

@@ -1,0 +1,260 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Drives MainForm through its own handlers, as its buttons, menus and timers do; the clock-bound
+/// steps run against an alarm time set relative to now.
+/// </summary>
+public class MainFormTests : IDisposable
+{
+	const string Accel = "SLEEPSENSE_ACCEL_SAMPLES";
+	MainForm form;
+	string samples;
+
+	public void Dispose()
+	{
+		if (form != null && !form.IsDisposed)
+		{
+			form.Close();
+			form.Dispose();
+		}
+		// The program ends after Quit; here the closed window's timers must not tick on.
+		foreach (string timer in new[] { "ticker", "_sleepChecker", "_powerOffResetter", "blinker" })
+			((Timer)Field(timer)).Enabled = false;
+		Environment.SetEnvironmentVariable(Accel, null);
+		if (samples != null) File.Delete(samples);
+	}
+
+	/// <summary>Opens the window over accelerometer samples (none: no sensor at all).</summary>
+	void Open(params string[] lines)
+	{
+		if (lines.Length > 0)
+		{
+			samples = Path.GetTempFileName();
+			File.WriteAllLines(samples, lines);
+			Environment.SetEnvironmentVariable(Accel, samples);
+		}
+		form = new MainForm();
+		form.Show();
+	}
+
+	object Field(string name)
+	{
+		return typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+	}
+
+	void SetField(string name, object value)
+	{
+		typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, value);
+	}
+
+	object Call(string name)
+	{
+		MethodInfo method = typeof(MainForm).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance);
+		return method.Invoke(form, method.GetParameters().Length == 0 ? null : new object[] { form, EventArgs.Empty });
+	}
+
+	string Text(string control)
+	{
+		return ((Control)Field(control)).Text;
+	}
+
+	SleepLog Log
+	{
+		get { return (SleepLog)Field("sleepLog"); }
+	}
+
+	bool Ringing
+	{
+		get { return ((Timer)Field("blinker")).Enabled; }
+	}
+
+	static DateTime Minute(DateTime time)
+	{
+		return new DateTime(time.Year, time.Month, time.Day, time.Hour, time.Minute, 0);
+	}
+
+	void SetAlarm(DateTime time)
+	{
+		((DateTimePicker)Field("_dateTimePickerAlarmTime")).Value = time;
+	}
+
+	[Fact]
+	public void OpensInStartStateAndQuitReleasesWhatLoadTook()
+	{
+		Open();
+		Assert.Equal("Start", Text("_buttonAlarmStartStop"));
+		Assert.Equal("Graph", Text("_buttonGraphStarStop"));
+		Assert.Equal("08:00", ((DateTimePicker)Field("_dateTimePickerAlarmTime")).Value.ToString("HH:mm"));
+		Assert.False(string.IsNullOrEmpty(Text("labelStatus")));
+		Assert.Equal(new[] { "Graph", "Settings" }, form.Menu.MenuItems.Cast<MenuItem>().Select(m => m.Text));
+		Assert.Equal(new[] { "Save Graph", "Save Log", "-", "Quit" }, form.Menu.MenuItems[1].MenuItems.Cast<MenuItem>().Select(m => m.Text));
+		Assert.IsType<DefaultOrientationSource>(Field("orientationSource"));
+		((TrackBar)Field("_trackBarAlarmVolume")).Value = 1234;
+		OpenNETCF.Media.SystemSound.SetVolume(99);
+		Call("menuItemSettingsQuit_Click");
+		Assert.True(form.IsDisposed);
+		Assert.Null(Field("orientationSource"));
+		Assert.Equal(1234, OpenNETCF.Media.SystemSound.GetVolume());
+	}
+
+	[Fact]
+	public void RecordingScoresMovementLoopsTheSoundAndStopClearsTheLog()
+	{
+		Open("0 0 -296", "100 0 -296", "200 0 -296", "100 0 -296", "0 0 -296", "100 0 -296", "200 0 -296", "100 0 -296", "0 0 -296");
+		Call("_buttonAlarmStartStop_Click");
+		Assert.NotEqual("Start", Text("_buttonAlarmStartStop"));
+		bool looped = false;
+		for (int i = 0; i < 8; i++)
+		{
+			Call("Ticker_Tick");
+			looped |= (bool)Field("isAlarmDisabled");
+		}
+		int moved = Log.GetLastLine().Second;
+		Assert.True(moved > 0);
+		Assert.True(looped);
+		// Then still, staying on the last sample: once the baseline has caught up, the score holds
+		// and the motion sound stops.
+		for (int i = 0; i < 12; i++) Call("Ticker_Tick");
+		moved = Log.GetLastLine().Second;
+		for (int i = 0; i < 5; i++) Call("Ticker_Tick");
+		Assert.Equal(moved, Log.GetLastLine().Second);
+		Assert.False((bool)Field("isAlarmDisabled"));
+		Call("_buttonAlarmStartStop_Click");
+		Assert.Equal("Start", Text("_buttonAlarmStartStop"));
+		Assert.Equal(0, Log.Count);
+		Assert.False((bool)Field("isAlarmDisabled"));
+	}
+
+	[Theory]
+	[InlineData("0 0 -296", "0 0 -296")]     // face up and still
+	[InlineData("0 296 0", "200 296 0")]     // upright, even while moving
+	public void RecordingDoesNotScoreAStillOrUprightDevice(string first, string second)
+	{
+		Open(first, second, first, second, first, second);
+		Call("_buttonAlarmStartStop_Click");
+		for (int i = 0; i < 6; i++) Call("Ticker_Tick");
+		Assert.Equal(0, Log.GetLastLine().Second);
+		Assert.False((bool)Field("isAlarmDisabled"));
+	}
+
+	/// <summary>
+	/// A night from 7 h 45 min ago to now, with a light-sleep minute of 1000 inside the search span
+	/// before the wake window; the alarm is 10 minutes from now.
+	/// </summary>
+	void ShowGraphOverANight(int lastMinute)
+	{
+		DateTime now = Minute(DateTime.Now);
+		SetAlarm(now.AddMinutes(10));
+		for (int ago = 465; ago > 0; ago--)
+			Log.Add(now.AddMinutes(-ago), ago == 40 ? 1000 : 0);
+		Log.Add(now, lastMinute);
+		Call("_buttonGraphStarStop_Click");
+		Assert.False(Ringing);
+	}
+
+	[Theory]
+	[InlineData(2000, true)]   // moving at least as much as the candidate, lighter than average
+	[InlineData(500, false)]   // less than the candidate
+	[InlineData(5000, false)]  // at the cap: awake, not light sleep
+	public void SleepCheckWakesOnALightSleepMinuteInsideTheWindow(int lastMinute, bool rings)
+	{
+		Open();
+		ShowGraphOverANight(lastMinute);
+		Call("_sleepChecker_Tick");
+		Assert.Equal(rings, Ringing);
+		Assert.Equal(Log[0].DateTime, (DateTime)Field("Asleep"));
+	}
+
+	[Fact]
+	public void AlarmRingsAtTheSetMinuteWithRisingVolumeAndHideGraphStopsIt()
+	{
+		Open();
+		((TrackBar)Field("_trackBarAlarmVolume")).Value = 800;
+		Assert.Equal(800, OpenNETCF.Media.SystemSound.GetVolume());
+		ShowGraphOverANight(0);
+		Call("_sleepChecker_Tick");
+		Assert.False(Ringing);
+		SetAlarm(DateTime.Now);
+		Call("_powerOffResetter_Tick");
+		Assert.True(Ringing);
+		Assert.Equal(100, OpenNETCF.Media.SystemSound.GetVolume());
+		Call("blinker_Tick");
+		Assert.Equal(200, OpenNETCF.Media.SystemSound.GetVolume());
+
+		Call("_buttonGraphStarStop_Click");
+		Assert.False(Ringing);
+		Assert.Equal(800, OpenNETCF.Media.SystemSound.GetVolume());
+		// Onset 7 h 45 min before the wake: whole hours, then the minutes.
+		string slept = StringResources.ReadResourceString(-156588272)
+			+ 7.ToString(StringResources.ReadResourceString(-156588283)) + StringResources.ReadResourceString(-156588275)
+			+ 45.ToString(StringResources.ReadResourceString(-156588042)) + StringResources.ReadResourceString(-156588033);
+		Assert.Contains(slept, Text("labelStatus"));
+	}
+
+	/// <summary>
+	/// Answers the file dialog with the given path and closes the message box after it, on the
+	/// form's own thread while the dialog runs.
+	/// </summary>
+	void AnswerDialogsWith(string path)
+	{
+		Timer idle = new Timer { Interval = 500 };
+		idle.Tick += (s, e) =>
+		{
+			foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f != form && f.Visible).ToList())
+			{
+				ComboBox name = Controls(open).OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle != ComboBoxStyle.DropDownList);
+				Button button = Controls(open).OfType<Button>().FirstOrDefault(b => b.Text == (name != null ? "Save" : "OK"));
+				if (button == null) continue;
+				if (name != null)
+					name.Text = path;
+				else
+					idle.Dispose();
+				button.PerformClick();
+			}
+		};
+		idle.Start();
+	}
+
+	static System.Collections.Generic.IEnumerable<Control> Controls(Control parent)
+	{
+		foreach (Control child in parent.Controls)
+		{
+			yield return child;
+			foreach (Control grandChild in Controls(child)) yield return grandChild;
+		}
+	}
+
+	[Fact]
+	public void SaveGraphWritesAPngOfTheNightAndSaveLogACsvLineAMinute()
+	{
+		Open();
+		ShowGraphOverANight(3000);
+		string png = Path.Combine(Path.GetTempPath(), "sleepsense-test-graph.png");
+		string csv = Path.Combine(Path.GetTempPath(), "sleepsense-test-log.csv");
+		File.Delete(png);
+		File.Delete(csv);
+		AnswerDialogsWith(png);
+		Call("menuItemSettingsSaveGraph_Click");
+		AnswerDialogsWith(csv);
+		Call("menuItemSettingsSaveLog_Click");
+
+		using (Bitmap graph = new Bitmap(png))
+		{
+			Assert.Equal(ImageFormat.Png.Guid, graph.RawFormat.Guid);
+			int colours = Enumerable.Range(0, graph.Width).Select(x => graph.GetPixel(x, graph.Height - 2).ToArgb()).Distinct().Count();
+			Assert.True(colours > 1);
+		}
+		Assert.Equal(Log.Count, File.ReadAllLines(csv).Length);
+		File.Delete(png);
+		File.Delete(csv);
+	}
+}

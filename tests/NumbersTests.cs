@@ -1,0 +1,108 @@
+using System;
+using System.Collections;
+using System.Linq;
+using Xunit;
+
+/// <summary>
+/// The string table, Fixed16 and FixedPoint parsing, ModeFinder, TimeWindow and Vector3.
+/// </summary>
+public class NumbersTests
+{
+	// Every token the program reads from the embedded string table.
+	[Theory]
+	[InlineData(-156588389)] [InlineData(-156588171)] [InlineData(-156588182)] [InlineData(-156588205)]
+	[InlineData(-156588216)] [InlineData(-156588225)] [InlineData(-156588272)] [InlineData(-156588283)]
+	[InlineData(-156588275)] [InlineData(-156588042)] [InlineData(-156588033)] [InlineData(-156590043)]
+	[InlineData(-156589133)] [InlineData(-156590063)] [InlineData(-156590067)] [InlineData(-156589874)]
+	[InlineData(-156589872)] [InlineData(-156589907)] [InlineData(-156589928)] [InlineData(-156589712)]
+	[InlineData(-156589741)] [InlineData(-156589733)] [InlineData(-156589114)] [InlineData(-156589195)]
+	[InlineData(-156589187)] [InlineData(-156589245)] [InlineData(-156589234)] [InlineData(-156589272)]
+	[InlineData(-156589304)] [InlineData(-156589082)]
+	public void Every_token_reads_a_string(int token)
+	{
+		string text = StringResources.ReadResourceString(token);
+		Assert.False(string.IsNullOrEmpty(text));
+		Assert.Same(text, StringResources.ReadResourceString(token));
+	}
+
+	[Fact]
+	public void Formats_from_the_table_format_their_values()
+	{
+		// The status line's hours and two-digit minutes, and Vector3's three places.
+		Assert.Equal("7", (7).ToString(StringResources.ReadResourceString(-156588283)));
+		Assert.Equal("05", (5).ToString(StringResources.ReadResourceString(-156588042)));
+		string text = new Vector3(1.5, -2, 0.25).ToString();
+		int x = text.IndexOf((1.5).ToString()), y = text.IndexOf((-2.0).ToString()), z = text.IndexOf((0.25).ToString());
+		Assert.True(x >= 0 && y > x && z > y, text);
+	}
+
+	// Fewer than four fraction digits are padded; 65536 is 1.0.
+	[Theory]
+	[InlineData("1.5", 98304)]
+	[InlineData("0.125", 8192)]
+	[InlineData("-0.25", -16384)]
+	[InlineData("-1.5", -98304)]
+	[InlineData("3", 196608)]
+	[InlineData("2.5E-1", 16384)]
+	public void Fixed16_parses_to_16_16(string text, int raw)
+	{
+		Assert.Equal(raw, Fixed16.Parse(text).rawValue);
+	}
+
+	// 1 << 24 is 1.0; printing gives the text back.
+	[Theory]
+	[InlineData("1.5", 25165824L, "1.5")]
+	[InlineData("-0.5", -8388608L, "-0.5")]
+	[InlineData("-1.25", -20971520L, "-1.25")]
+	[InlineData("2", 33554432L, "2")]
+	[InlineData("1.5E1", 251658240L, "15")]
+	public void FixedPoint_parses_to_8_24_and_prints(string text, long raw, string printed)
+	{
+		FixedPoint value = FixedPoint.Parse(text);
+		Assert.Equal(raw, value.Value);
+		Assert.Equal(printed, value.ToString());
+	}
+
+	[Theory]
+	[InlineData(new[] { 3, 1, 3, 5 }, "3")]
+	[InlineData(new[] { 5, 2, 5, -1, 2, 7 }, "2,5")]
+	public void FindModes_gives_the_most_frequent_values_in_order(int[] values, string modes)
+	{
+		Assert.Equal(modes, string.Join(",", ModeFinder.FindModes(values).Cast<string>()));
+	}
+
+	[Fact]
+	public void FindModes_with_no_repeated_value_gives_the_table_answer()
+	{
+		ArrayList modes = ModeFinder.FindModes(new[] { 4, 1, 2 });
+		Assert.Equal(new object[] { StringResources.ReadResourceString(-156589245) }, modes.ToArray());
+	}
+
+	// The window runs from 30 minutes before the alarm to the alarm, both ends included.
+	[Theory]
+	[InlineData(-30 * 60, true)]
+	[InlineData(0, true)]
+	[InlineData(-30 * 60 - 1, false)]
+	[InlineData(1, false)]
+	public void TimeWindow_includes_both_ends(int seconds, bool within)
+	{
+		DateTime alarm = new DateTime(2024, 1, 2, 8, 0, 0);
+		Assert.Equal(within, TimeWindow.IsWithinWindow(alarm, alarm.AddSeconds(seconds)));
+	}
+
+	[Theory]
+	[InlineData(2, 1, -1, DeviceOrientation.PositiveX)]
+	[InlineData(-2, 1, 1, DeviceOrientation.NegativeX)]
+	[InlineData(1, 2, -1, DeviceOrientation.PositiveY)]
+	[InlineData(1, -2, 1, DeviceOrientation.NegativeY)]
+	[InlineData(-1, 1, 2, DeviceOrientation.PositiveZ)]
+	[InlineData(1, 1, -2, DeviceOrientation.NegativeZ)]
+	// Ties with Z fall through to Z; the zero vector gives NegativeZ.
+	[InlineData(1, 0, 1, DeviceOrientation.PositiveZ)]
+	[InlineData(0, 1, -1, DeviceOrientation.NegativeZ)]
+	[InlineData(0, 0, 0, DeviceOrientation.NegativeZ)]
+	public void GetDominantDirection_picks_the_largest_axis(double x, double y, double z, DeviceOrientation expected)
+	{
+		Assert.Equal(expected, new Vector3(x, y, z).GetDominantDirection());
+	}
+}
