@@ -7,7 +7,7 @@ using Xunit;
 /// </summary>
 public class GeometryTests
 {
-	static DrawingSurface White(int width, int height)
+	internal static DrawingSurface White(int width, int height)
 	{
 		DrawingSurface surface = new DrawingSurface(width, height);
 		surface.Clear(Color.White);

@@ -7,13 +7,6 @@ using Xunit;
 /// </summary>
 public class RasterTests
 {
-	static DrawingSurface White(int width, int height)
-	{
-		DrawingSurface surface = new DrawingSurface(width, height);
-		surface.Clear(Color.White);
-		return surface;
-	}
-
 	static Color Px(DrawingSurface surface, int x, int y)
 	{
 		return Color.FromArgb(surface.GetBuffer().Device().GetPixel(x, y));
@@ -33,7 +26,7 @@ public class RasterTests
 	[Fact]
 	public void SolidFillPaintsItsColourInsideTheRectangleOnly()
 	{
-		DrawingSurface surface = White(100, 60);
+		DrawingSurface surface = GeometryTests.White(100, 60);
 		surface.FillShapeRect(new SolidColorSource(Color.Red.ToArgb()), new Rectangle(20, 10, 40, 30));
 		Near(Color.Red, Px(surface, 21, 11));
 		Near(Color.Red, Px(surface, 58, 38));
@@ -61,7 +54,7 @@ public class RasterTests
 			case "two points": fill = new GradientFill(new Point(40, 20), new Point(140, 50), Color.Red, Color.Blue); break;
 			default: fill = new GradientFill2(box, Color.Red, Color.Blue); break;
 		}
-		DrawingSurface surface = White(180, 80);
+		DrawingSurface surface = GeometryTests.White(180, 80);
 		surface.FillShapeRect(fill, box);
 		Near(Color.Red, Px(surface, redX, redY), 16);
 		Near(Color.Blue, Px(surface, blueX, blueY), 16);
@@ -83,7 +76,7 @@ public class RasterTests
 	[InlineData("path", 30, 70, 70, 30)]
 	public void EachShapeFillsWhereItShould(string shape, int inX, int inY, int outX, int outY)
 	{
-		DrawingSurface surface = White(100, 100);
+		DrawingSurface surface = GeometryTests.White(100, 100);
 		IRenderTarget red = new SolidColorSource(Color.Red.ToArgb());
 		switch (shape)
 		{
@@ -117,7 +110,7 @@ public class RasterTests
 	[InlineData("scale", 35, 35, 45, 10)]
 	public void SurfaceTransformMovesTheFill(string kind, int inX, int inY, int outX, int outY)
 	{
-		DrawingSurface surface = White(100, 60);
+		DrawingSurface surface = GeometryTests.White(100, 60);
 		if (kind == "translate") surface.Translate(50, 0); else surface.Scale(2, 2);
 		surface.FillShapeRect(new SolidColorSource(Color.Red.ToArgb()), new Rectangle(0, 0, 20, 20));
 		Near(Color.Red, Px(surface, inX, inY));
@@ -130,7 +123,7 @@ public class RasterTests
 	[Fact]
 	public void GradientMovesWithTheSurfaceFillAfterFill()
 	{
-		DrawingSurface surface = White(120, 40);
+		DrawingSurface surface = GeometryTests.White(120, 40);
 		surface.Translate(60, 0);
 		GradientFill fill = new LinearGradient(new Rectangle(0, 0, 50, 20), Color.Red, Color.Blue);
 		for (int i = 0; i < 2; i++)
