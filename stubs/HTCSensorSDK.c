@@ -28,40 +28,7 @@
 
 static const char *const sensorNames[] = { "none", "light", "tilt" };
 
-/* Reads sample number `index` of the file at `path` (or its last sample, if it has fewer) as four
-   numbers into `values`. Sets *isLast when that sample is the file's last. Returns 0 when the
-   file cannot be read or holds no sample. */
-static int readSample(const char *path, int index, int32_t *values, int *isLast)
-{
-	FILE *file = fopen(path, "r");
-	char line[512];
-	int32_t current[4];
-	int found = -1;
-	if (!file) return 0;
-	while (fgets(line, sizeof line, file)) {
-		char *p = line, *end;
-		int n = 0;
-		memset(current, 0, sizeof current);
-		while (n < 4) {
-			long v = strtol(p, &end, 10);
-			if (end == p) break;
-			current[n++] = (int32_t)v;
-			p = end;
-		}
-		if (n == 0) continue;
-		if (found == index) {
-			/* The sample asked for has a successor. */
-			*isLast = 0;
-			fclose(file);
-			return 1;
-		}
-		found++;
-		memcpy(values, current, sizeof current);
-	}
-	fclose(file);
-	*isLast = 1;
-	return found >= 0;
-}
+#include "samples.h"
 
 static const char *samplePath(void)
 {
@@ -93,7 +60,7 @@ static void *(*resolveOpen(void))(int32_t)
 	int32_t values[4];
 	int isLast;
 	const char *path = samplePath();
-	if (path && readSample(path, 0, values, &isLast)) return openSensor;
+	if (path && readSample(path, 0, 4, values, &isLast)) return openSensor;
 	fprintf(stderr, "HTCSensorSDK: no samples (SLEEPSENSE_HTC_SAMPLES), so no HTCSensorOpen\n");
 	return NULL;
 }
@@ -110,7 +77,7 @@ void *HTCSensorGetDataOutput(void *handle, int32_t *out)
 		fprintf(stderr, "HTCSensorSDK: HTCSensorGetDataOutput(%p) -> 0 (no open sensor)\n", handle);
 		return NULL;
 	}
-	if (!path || !readSample(path, next[kind], values, &isLast)) {
+	if (!path || !readSample(path, next[kind], 4, values, &isLast)) {
 		fprintf(stderr, "HTCSensorSDK: HTCSensorGetDataOutput(%s) -> 0 (samples unreadable)\n", sensorNames[kind]);
 		return NULL;
 	}
