@@ -202,18 +202,23 @@ public class MainFormTests : IDisposable
 
 	/// <summary>
 	/// Answers the file dialog with the given path and closes the message box after it, on the
-	/// form's own thread while the dialog runs.
+	/// form's own thread while the dialog runs. After ten seconds it closes whatever is still open,
+	/// so a dialog it cannot answer fails the test instead of hanging it.
 	/// </summary>
 	void AnswerDialogsWith(string path)
 	{
 		Timer idle = new Timer { Interval = 500 };
+		int ticks = 0;
 		idle.Tick += (s, e) =>
 		{
+			bool giveUp = ++ticks > 20;
+			if (giveUp) idle.Dispose();
 			foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f != form && f.Visible).ToList())
 			{
 				ComboBox name = Controls(open).OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle != ComboBoxStyle.DropDownList);
 				Button button = Controls(open).OfType<Button>().FirstOrDefault(b => b.Text == (name != null ? "Save" : "OK"));
-				if (button == null) continue;
+				if (giveUp) open.Close();
+				if (giveUp || button == null) continue;
 				if (name != null)
 					name.Text = path;
 				else
