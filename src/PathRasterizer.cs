@@ -405,7 +405,7 @@ public sealed class PathRasterizer : PathBuilder
             paletteColor = (((paletteColor >> 24) & 255) * v3 >> 8) << 24 | paletteColor & 16777215;
 
             int stop = 0;
-            int colorPixels = 0;
+            int colorPixels = BlendColors(0, paletteColor);
 
             for (int v0i = 0; v0i < v1; v0i++)
             {

@@ -170,8 +170,8 @@ public sealed class TransformMatrix
 			// Moves the pivot to the origin, rotates, then moves back.
 			t.Translate(Fixed16.FloatToFixed(-point.X()), Fixed16.FloatToFixed(-point.Y()));
 			t.SetRotation(MathUtil.ToAngle(Fixed16.FloatToFixed(angle)));
-			t.Multiply(matrix);
 			t.Translate(Fixed16.FloatToFixed(point.X()), Fixed16.FloatToFixed(point.Y()));
+			t.Multiply(matrix);
 			matrix = t;
 		}
 		else

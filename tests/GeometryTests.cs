@@ -142,6 +142,19 @@ public class GeometryTests
 		Assert.Equal(new Point(30, 0), points[1]);
 	}
 
+	/// <summary>
+	/// A rotation around a point, put before the matrix, leaves that point where the matrix maps it.
+	/// </summary>
+	[Fact]
+	public void RotateAroundKeepsItsPivot()
+	{
+		TransformMatrix matrix = new TransformMatrix(2f, 0.5f, -1f, 3f, 10f, 20f);
+		matrix.RotateAround(90f, new FloatPoint(10f, 5f));
+		Point[] pivot = { new Point(10, 5) };
+		matrix.TransformPoints(pivot);
+		Assert.Equal(new Point(25, 40), pivot[0]);
+	}
+
 	[Theory]
 	[InlineData("none", true, true)]
 	[InlineData("translate", false, true)]

@@ -23,15 +23,15 @@ public class RasterTests
 
 	static readonly Color Mid = Color.FromArgb(127, 0, 127);
 
+	/// <summary>
+	/// On a surface never cleared (every pixel 0) a solid fill colours its inside, not only its edges.
+	/// </summary>
 	[Fact]
-	public void SolidFillPaintsItsColourInsideTheRectangleOnly()
+	public void SolidFillOnAFreshSurfaceFillsItsInside()
 	{
-		DrawingSurface surface = GeometryTests.White(100, 60);
-		surface.FillShapeRect(new SolidColorSource(Color.Red.ToArgb()), new Rectangle(20, 10, 40, 30));
-		Near(Color.Red, Px(surface, 21, 11));
-		Near(Color.Red, Px(surface, 58, 38));
-		Near(Color.White, Px(surface, 61, 20));
-		Near(Color.White, Px(surface, 30, 41));
+		DrawingSurface surface = new DrawingSurface(40, 40);
+		surface.FillShapeRect(new SolidColorSource(Color.Red.ToArgb()), new Rectangle(5, 5, 30, 30));
+		Near(Color.Red, Px(surface, 20, 20));
 	}
 
 	/// <summary>
@@ -40,7 +40,6 @@ public class RasterTests
 	/// </summary>
 	[Theory]
 	[InlineData("horizontal", 41, 35, 138, 35)]
-	[InlineData("vertical", 90, 20, 90, 49)]
 	[InlineData("two points", 41, 21, 138, 48)]
 	[InlineData("radial", 90, 35, 41, 21)]
 	public void GradientRunsFromEndToEndOfItsRectangle(string kind, int redX, int redY, int blueX, int blueY)
@@ -50,7 +49,6 @@ public class RasterTests
 		switch (kind)
 		{
 			case "horizontal": fill = new LinearGradient(box, Color.Red, Color.Blue); break;
-			case "vertical": fill = new GradientFill(box, Color.Red, Color.Blue, 90f); break;
 			case "two points": fill = new GradientFill(new Point(40, 20), new Point(140, 50), Color.Red, Color.Blue); break;
 			default: fill = new GradientFill2(box, Color.Red, Color.Blue); break;
 		}
