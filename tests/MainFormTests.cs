@@ -29,6 +29,9 @@ public class MainFormTests : IDisposable
 		// The program ends after Quit; here the closed window's timers must not tick on.
 		foreach (string timer in new[] { "ticker", "_sleepChecker", "_powerOffResetter", "blinker" })
 			((Timer)Field(timer)).Enabled = false;
+		// With no sound device a sound never ends by itself, and the closed window stops only a loop.
+		foreach (string player in new[] { "AlarmPlayer", "DetectorPlayer", "DeactivatorPlayer" })
+			((OpenNETCF.Media.SoundPlayer)Field(player)).Stop();
 		Environment.SetEnvironmentVariable(Accel, null);
 		if (samples != null) File.Delete(samples);
 	}
@@ -70,6 +73,12 @@ public class MainFormTests : IDisposable
 	SleepLog Log
 	{
 		get { return (SleepLog)Field("sleepLog"); }
+	}
+
+	/// <summary>The whole night's score: a run of ticks may cross into a new minute's line.</summary>
+	int Score
+	{
+		get { return Enumerable.Range(0, Log.Count).Sum(i => Log[i].Second); }
 	}
 
 	bool Ringing
@@ -118,15 +127,15 @@ public class MainFormTests : IDisposable
 			Call("Ticker_Tick");
 			looped |= (bool)Field("isAlarmDisabled");
 		}
-		int moved = Log.GetLastLine().Second;
+		int moved = Score;
 		Assert.True(moved > 0);
 		Assert.True(looped);
 		// Then still, staying on the last sample: once the baseline has caught up, the score holds
 		// and the motion sound stops.
 		for (int i = 0; i < 12; i++) Call("Ticker_Tick");
-		moved = Log.GetLastLine().Second;
+		moved = Score;
 		for (int i = 0; i < 5; i++) Call("Ticker_Tick");
-		Assert.Equal(moved, Log.GetLastLine().Second);
+		Assert.Equal(moved, Score);
 		Assert.False((bool)Field("isAlarmDisabled"));
 		Call("_buttonAlarmStartStop_Click");
 		Assert.Equal("Start", Text("_buttonAlarmStartStop"));
@@ -148,12 +157,13 @@ public class MainFormTests : IDisposable
 
 	/// <summary>
 	/// A night from 7 h 45 min ago to now, with a light-sleep minute of 1000 inside the search span
-	/// before the wake window; the alarm is 10 minutes from now.
+	/// before the wake window; the alarm is 10 minutes from now, or at 23:59:59 when that is sooner
+	/// (the alarm is always today).
 	/// </summary>
 	void ShowGraphOverANight(int lastMinute)
 	{
 		DateTime now = Minute(DateTime.Now);
-		SetAlarm(now.AddMinutes(10));
+		SetAlarm(now.AddMinutes(10).Date == now.Date ? now.AddMinutes(10) : now.Date.AddDays(1).AddSeconds(-1));
 		for (int ago = 465; ago > 0; ago--)
 			Log.Add(now.AddMinutes(-ago), ago == 40 ? 1000 : 0);
 		Log.Add(now, lastMinute);
@@ -183,8 +193,14 @@ public class MainFormTests : IDisposable
 		ShowGraphOverANight(0);
 		Call("_sleepChecker_Tick");
 		Assert.False(Ringing);
-		SetAlarm(DateTime.Now);
-		Call("_powerOffResetter_Tick");
+		// The tick must read the minute the alarm was set to: again if the minute turned meanwhile.
+		DateTime set;
+		do
+		{
+			set = DateTime.Now;
+			SetAlarm(set);
+			Call("_powerOffResetter_Tick");
+		} while (Minute(DateTime.Now) != Minute(set));
 		Assert.True(Ringing);
 		Assert.Equal(100, OpenNETCF.Media.SystemSound.GetVolume());
 		Call("blinker_Tick");
@@ -193,10 +209,13 @@ public class MainFormTests : IDisposable
 		Call("_buttonGraphStarStop_Click");
 		Assert.False(Ringing);
 		Assert.Equal(800, OpenNETCF.Media.SystemSound.GetVolume());
-		// Onset 7 h 45 min before the wake: whole hours, then the minutes.
+		// Onset 7 h 45 min before the wake, a minute more if the clock turned since: whole hours, then
+		// the minutes.
+		int minutes = ((DateTime)Field("AlarmGiven") - Log[0].DateTime).Minutes;
+		Assert.InRange(minutes, 45, 59);
 		string slept = StringResources.ReadResourceString(-156588272)
 			+ 7.ToString(StringResources.ReadResourceString(-156588283)) + StringResources.ReadResourceString(-156588275)
-			+ 45.ToString(StringResources.ReadResourceString(-156588042)) + StringResources.ReadResourceString(-156588033);
+			+ minutes.ToString(StringResources.ReadResourceString(-156588042)) + StringResources.ReadResourceString(-156588033);
 		Assert.Contains(slept, Text("labelStatus"));
 	}
 
