@@ -13,9 +13,10 @@
  * Samples: a line per sample, "x y z light": x, y and z are the tilt sensor's raw counts (1000
  * counts = 9.8 m/s^2), light the light sensor's raw count (a missing number reads as 0; lines
  * holding no number are skipped). The sensors are told apart by the handle HTCSensorOpen gave; a
- * read with a null handle goes to the sensor opened last. Each HTCSensorGetDataOutput answers
- * that sensor's next sample and then stays on the last; HTCSensorOpen starts the sensor's
- * samples again at the first.
+ * read with a null handle goes to the sensor opened last (NativeOrientationSensor's base
+ * constructor reads before the handle is stored). Each HTCSensorGetDataOutput answers that
+ * sensor's next sample and then stays on the last; HTCSensorOpen starts the sensor's samples
+ * again at the first.
  */
 #include <stdint.h>
 #include <stdio.h>

@@ -5,11 +5,10 @@
  * NativeGdi's GDI functions are not here: GdiDispatch takes its desktop branch off Windows CE.
  * Each call prints one line to standard error: what was asked and what was answered.
  *
- * Power: SetSystemPowerState keeps the state flags it was given; PowerPolicyNotify keeps the
- * unattended-mode count (a non-zero data enters the mode, zero leaves it); SetPowerRequirement
- * hands out a handle to a requirement that ReleasePowerRequirement takes back (0 = done, 87 = no
- * such requirement); SystemIdleTimerReset counts resets. There are no device contexts here, so
- * GetDeviceCaps answers 0, as for a DC it does not know.
+ * Power: SetSystemPowerState answers 1; PowerPolicyNotify keeps the unattended-mode count (a
+ * non-zero data enters the mode, zero leaves it); SetPowerRequirement hands out a new handle for
+ * each requirement, and ReleasePowerRequirement answers 0 (done); SystemIdleTimerReset counts
+ * resets.
  *
  * Device drivers: two, told apart by the control codes sent to them (the names they are opened
  * under are never spelled out here; names are numbered in the order they are first opened):
@@ -25,9 +24,9 @@
  * a name once a control code has shown which driver it is, and for any name while both drivers
  * are absent.
  *
- * Events: named events, kept while a handle to them is open (numbered in the order they were
- * made; names are not printed). CreateEvent makes or opens one; EventModify pulses (1), resets (2)
- * or sets (3) it; CloseHandle closes a driver or event handle.
+ * Events: CreateEvent makes a new event at each call, whatever its name (numbered in the order
+ * they are made; names are not printed); EventModify sets one (3); CloseHandle closes a driver or
+ * event handle.
  */
 #include <stdint.h>
 #include <stdio.h>
@@ -85,14 +84,12 @@ static int nextSample(Samples *s, int32_t *values)
 
 /* ---- power ---- */
 
-static int32_t powerStateFlags;
 static int unattendedCount;
 static unsigned idleResets;
-static struct { int used; char device[32]; int32_t state; } requirements[MAX_SLOTS];
+static int requirementCount;
 
 int32_t SetSystemPowerState(const char *state, int32_t flags, int32_t options)
 {
-	powerStateFlags = flags;
 	fprintf(stderr, "coredll: SetSystemPowerState(%s, flags 0x%x, options 0x%x) -> 1\n", state ? state : "null", (unsigned)flags, (unsigned)options);
 	return 1;
 }
@@ -106,29 +103,15 @@ int32_t PowerPolicyNotify(int32_t message, int32_t data)
 
 void *SetPowerRequirement(const char *device, int32_t state, uint32_t flags, void *systemState, uint64_t systemStateSize)
 {
-	int i;
+	int i = requirementCount++;
 	(void)systemState; (void)systemStateSize;
-	for (i = 0; i < MAX_SLOTS && requirements[i].used; i++) {}
-	if (i == MAX_SLOTS) {
-		fprintf(stderr, "coredll: SetPowerRequirement(%s, D%d, 0x%x) -> 0 (table full)\n", device ? device : "null", state, flags);
-		return NULL;
-	}
-	requirements[i].used = 1;
-	snprintf(requirements[i].device, sizeof requirements[i].device, "%s", device ? device : "");
-	requirements[i].state = state;
-	fprintf(stderr, "coredll: SetPowerRequirement(%s, D%d, 0x%x) -> 0x%x\n", requirements[i].device, state, flags, REQUIREMENT_HANDLE_BASE + i);
+	fprintf(stderr, "coredll: SetPowerRequirement(%s, D%d, 0x%x) -> 0x%x\n", device ? device : "null", state, flags, REQUIREMENT_HANDLE_BASE + i);
 	return (void *)(intptr_t)(REQUIREMENT_HANDLE_BASE + i);
 }
 
 int32_t ReleasePowerRequirement(void *handle)
 {
-	intptr_t i = (intptr_t)handle - REQUIREMENT_HANDLE_BASE;
-	if (i < 0 || i >= MAX_SLOTS || !requirements[i].used) {
-		fprintf(stderr, "coredll: ReleasePowerRequirement(%p) -> 87 (no such requirement)\n", handle);
-		return 87;
-	}
-	requirements[i].used = 0;
-	fprintf(stderr, "coredll: ReleasePowerRequirement(0x%x: %s) -> 0\n", (unsigned)(intptr_t)handle, requirements[i].device);
+	fprintf(stderr, "coredll: ReleasePowerRequirement(%p) -> 0\n", handle);
 	return 0;
 }
 
@@ -136,12 +119,6 @@ void SystemIdleTimerReset(void)
 {
 	idleResets++;
 	fprintf(stderr, "coredll: SystemIdleTimerReset() (reset %u)\n", idleResets);
-}
-
-int32_t GetDeviceCaps(void *hdc, int32_t index)
-{
-	fprintf(stderr, "coredll: GetDeviceCaps(%p, %d) -> 0 (no device contexts here)\n", hdc, index);
-	return 0;
 }
 
 /* ---- device drivers ---- */
@@ -172,7 +149,7 @@ void *CreateFile(const char *name, uint32_t access, uint32_t share, void *securi
 		names[slot].driver = DRIVER_UNKNOWN;
 		nameCount++;
 	}
-	if (slot == MAX_SLOTS || disposition != 3 || !driverPresent(names[slot].driver)) {
+	if (slot == MAX_SLOTS || !driverPresent(names[slot].driver)) {
 		fprintf(stderr, "coredll: CreateFile(name %d, disposition %u) -> -1 (no such device)\n", slot + 1, disposition);
 		return INVALID_HANDLE;
 	}
@@ -215,43 +192,24 @@ BOOL DeviceIoControl(void *device, int32_t code, int32_t *in, int32_t inSize, in
 
 /* ---- events ---- */
 
-static struct { char *name; int handles; int signalled; } events[MAX_SLOTS];
+static int eventCount;
 
 void *CreateEvent(void *security, BOOL manualReset, BOOL initialState, const char *name)
 {
-	int i, empty = -1;
-	(void)security;
-	for (i = 0; i < MAX_SLOTS; i++) {
-		if (events[i].handles > 0 && name && events[i].name && strcmp(events[i].name, name) == 0) break;
-		if (events[i].handles == 0 && empty < 0) empty = i;
-	}
-	if (i < MAX_SLOTS) {
-		events[i].handles++;
-		fprintf(stderr, "coredll: CreateEvent(event %d, opened, signalled %d) -> 0x%x\n", i + 1, events[i].signalled, EVENT_HANDLE_BASE + i);
-		return (void *)(intptr_t)(EVENT_HANDLE_BASE + i);
-	}
-	if (empty < 0) {
-		fprintf(stderr, "coredll: CreateEvent -> 0 (table full)\n");
-		return NULL;
-	}
-	events[empty].name = name ? strdup(name) : NULL;
-	events[empty].handles = 1;
-	events[empty].signalled = initialState != 0;
-	fprintf(stderr, "coredll: CreateEvent(event %d, manual reset %d, signalled %d) -> 0x%x\n", empty + 1, manualReset != 0, initialState != 0, EVENT_HANDLE_BASE + empty);
-	return (void *)(intptr_t)(EVENT_HANDLE_BASE + empty);
+	int i = eventCount++;
+	(void)security; (void)name;
+	fprintf(stderr, "coredll: CreateEvent(event %d, manual reset %d, signalled %d) -> 0x%x\n", i + 1, manualReset != 0, initialState != 0, EVENT_HANDLE_BASE + i);
+	return (void *)(intptr_t)(EVENT_HANDLE_BASE + i);
 }
 
 BOOL EventModify(void *event, uint32_t function)
 {
 	intptr_t i = (intptr_t)event - EVENT_HANDLE_BASE;
-	if (i < 0 || i >= MAX_SLOTS || events[i].handles == 0 || function < 1 || function > 3) {
+	if (i < 0 || i >= eventCount || function != 3) {
 		fprintf(stderr, "coredll: EventModify(%p, %u) -> 0\n", event, function);
 		return 0;
 	}
-	/* Nothing waits on events here, so a pulse leaves the event reset, as it does with no
-	   waiters. */
-	events[i].signalled = function == 3;
-	fprintf(stderr, "coredll: EventModify(event %d, %s) -> 1\n", (int)i + 1, function == 1 ? "pulse" : function == 2 ? "reset" : "set");
+	fprintf(stderr, "coredll: EventModify(event %d, set) -> 1\n", (int)i + 1);
 	return 1;
 }
 
@@ -262,13 +220,8 @@ BOOL CloseHandle(void *handle)
 		fprintf(stderr, "coredll: CloseHandle(name %d) -> 1\n", (int)(h - DRIVER_HANDLE_BASE) + 1);
 		return 1;
 	}
-	if (h >= EVENT_HANDLE_BASE && h < EVENT_HANDLE_BASE + MAX_SLOTS && events[h - EVENT_HANDLE_BASE].handles > 0) {
-		int i = (int)(h - EVENT_HANDLE_BASE);
-		if (--events[i].handles == 0) {
-			free(events[i].name);
-			events[i].name = NULL;
-		}
-		fprintf(stderr, "coredll: CloseHandle(event %d) -> 1\n", i + 1);
+	if (h >= EVENT_HANDLE_BASE && h < EVENT_HANDLE_BASE + eventCount) {
+		fprintf(stderr, "coredll: CloseHandle(event %d) -> 1\n", (int)(h - EVENT_HANDLE_BASE) + 1);
 		return 1;
 	}
 	fprintf(stderr, "coredll: CloseHandle(%p) -> 0\n", handle);

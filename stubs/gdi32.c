@@ -11,13 +11,14 @@
  *   DIB section is. CreateDIBSection hands the buffer's address back through its out pointer.
  * - BitBlt (SRCCOPY) and StretchBlt (SRCCOPY, nearest pixel) copy between the bitmaps selected
  *   into two DCs, clipped to both.
- * - LoadImage reads an uncompressed .bmp file (1, 4, 8, 16, 24 or 32 bits) from disk.
- * - Fonts keep only their height. DrawText lays text out in a fixed cell per character: the
- *   font's height high and half of it wide, lines split at CR/LF. DT_CALCRECT only measures;
- *   otherwise each non-blank character's cell is filled in the text colour (no glyphs), and in
- *   OPAQUE mode blank cells in the background colour.
- * - There are no windows and no screen: GetActiveWindow and GetCapture return NULL, and GetDC
- *   gives a DC like a memory DC that ReleaseDC frees.
+ * - LoadImage reads an uncompressed .bmp file (1, 4, 8, 16, 24 or 32 bits) from disk, at its
+ *   own size.
+ * - Fonts keep only their height. DrawText lays its characters out on one line, a fixed cell
+ *   each: the font's height high and half of it wide. DT_CALCRECT only measures; otherwise each
+ *   non-blank character's cell is filled in the text colour (no glyphs) and blank cells are left
+ *   as they are, whatever the background mode.
+ * - There are no windows and no screen: GetActiveWindow returns NULL, and GetDC gives a DC like a
+ *   memory DC that ReleaseDC frees.
  */
 #include <stdint.h>
 #include <stdio.h>
@@ -37,19 +38,6 @@ typedef uint32_t COLORREF;
 #define LR_LOADFROMFILE 0x10u
 #define LMEM_ZEROINIT 0x40
 #define CLR_INVALID 0xFFFFFFFFu
-
-#define ERROR_FILE_NOT_FOUND 2
-#define ERROR_NOT_ENOUGH_MEMORY 8
-#define ERROR_INVALID_HANDLE 6
-#define ERROR_INVALID_PARAMETER 87
-#define ERROR_BAD_FORMAT 11
-
-#define HORZRES 8
-#define VERTRES 10
-#define BITSPIXEL 12
-#define PLANES 14
-#define LOGPIXELSX 88
-#define LOGPIXELSY 90
 
 typedef struct { int32_t left, top, right, bottom; } RECT;
 
@@ -82,7 +70,6 @@ typedef struct {
 	void *bmBits;
 } BITMAP;
 
-static __thread uint32_t lastError;
 static uint8_t stockBits[4];
 static Bitmap stockBitmap = { KIND_BITMAP, 1, 1, 1, 4, stockBits };
 static Font stockFont = { KIND_FONT, 1, 16 };
@@ -94,15 +81,15 @@ static Dc *asDc(void *h) { return (h && ((Dc *)h)->kind == KIND_DC) ? h : NULL; 
 static Bitmap *newBitmap(int width, int height)
 {
 	Bitmap *b;
-	if (width <= 0 || height <= 0) { lastError = ERROR_INVALID_PARAMETER; return NULL; }
+	if (width <= 0 || height <= 0) return NULL;
 	b = calloc(1, sizeof(Bitmap));
-	if (!b) { lastError = ERROR_NOT_ENOUGH_MEMORY; return NULL; }
+	if (!b) return NULL;
 	b->kind = KIND_BITMAP;
 	b->width = width;
 	b->height = height;
 	b->stride = ((width * 24 + 31) & ~31) / 8;
 	b->bits = calloc((size_t)b->stride, (size_t)height);
-	if (!b->bits) { free(b); lastError = ERROR_NOT_ENOUGH_MEMORY; return NULL; }
+	if (!b->bits) { free(b); return NULL; }
 	return b;
 }
 
@@ -123,7 +110,7 @@ static void putColor(Bitmap *b, int x, int y, COLORREF c)
 static Dc *newDc(int window)
 {
 	Dc *dc = calloc(1, sizeof(Dc));
-	if (!dc) { lastError = ERROR_NOT_ENOUGH_MEMORY; return NULL; }
+	if (!dc) return NULL;
 	dc->kind = KIND_DC;
 	dc->window = window;
 	dc->bitmap = &stockBitmap;
@@ -136,13 +123,9 @@ static Dc *newDc(int window)
 
 /* ---- kernel32 ---- */
 
-uint32_t GetLastError(void) { return lastError; }
-
 void *LocalAlloc(int32_t flags, int32_t size)
 {
-	void *p = (flags & LMEM_ZEROINIT) ? calloc(1, (size_t)size) : malloc((size_t)size);
-	if (!p) lastError = ERROR_NOT_ENOUGH_MEMORY;
-	return p;
+	return (flags & LMEM_ZEROINIT) ? calloc(1, (size_t)size) : malloc((size_t)size);
 }
 
 void *LocalFree(void *mem)
@@ -151,16 +134,9 @@ void *LocalFree(void *mem)
 	return NULL;
 }
 
-void RtlMoveMemory(void *dst, const void *src, int32_t length)
-{
-	memmove(dst, src, (size_t)length);
-}
-
 /* ---- user32 ---- */
 
 void *GetActiveWindow(void) { return NULL; }
-
-void *GetCapture(void) { return NULL; }
 
 void *GetDC(void *hwnd)
 {
@@ -189,7 +165,7 @@ void *CreateCompatibleDC(void *hdc)
 BOOL DeleteDC(void *hdc)
 {
 	Dc *dc = asDc(hdc);
-	if (!dc) { lastError = ERROR_INVALID_HANDLE; return 0; }
+	if (!dc) return 0;
 	dc->kind = 0;
 	free(dc);
 	return 1;
@@ -199,7 +175,7 @@ void *SelectObject(void *hdc, void *obj)
 {
 	Dc *dc = asDc(hdc);
 	void *previous;
-	if (!dc) { lastError = ERROR_INVALID_HANDLE; return NULL; }
+	if (!dc) return NULL;
 	if (asBitmap(obj)) {
 		previous = dc->bitmap;
 		dc->bitmap = obj;
@@ -210,7 +186,6 @@ void *SelectObject(void *hdc, void *obj)
 		dc->font = obj;
 		return previous;
 	}
-	lastError = ERROR_INVALID_HANDLE;
 	return NULL;
 }
 
@@ -231,7 +206,6 @@ BOOL DeleteObject(void *obj)
 		free(f);
 		return 1;
 	}
-	lastError = ERROR_INVALID_HANDLE;
 	return 0;
 }
 
@@ -240,7 +214,7 @@ int32_t GetObjectW(void *obj, int32_t size, void *out)
 {
 	Bitmap *b = asBitmap(obj);
 	BITMAP info;
-	if (!b) { lastError = ERROR_INVALID_HANDLE; return 0; }
+	if (!b) return 0;
 	if (!out) return (int32_t)sizeof(BITMAP);
 	memset(&info, 0, sizeof info);
 	info.bmWidth = b->width;
@@ -255,21 +229,6 @@ int32_t GetObjectW(void *obj, int32_t size, void *out)
 	return size;
 }
 
-int32_t GetDeviceCaps(void *hdc, int32_t index)
-{
-	Dc *dc = asDc(hdc);
-	if (!dc) return 0;
-	switch (index) {
-	case HORZRES: return dc->bitmap->width;
-	case VERTRES: return dc->bitmap->height;
-	case BITSPIXEL: return 24;
-	case PLANES: return 1;
-	case LOGPIXELSX:
-	case LOGPIXELSY: return 96;
-	default: return 0;
-	}
-}
-
 /* ---- gdi32: bitmaps ---- */
 
 /* Reads the BITMAPINFOHEADER: only 24-bit bottom-up, uncompressed is made. */
@@ -281,12 +240,12 @@ void *CreateDIBSection(void *hdc, const uint8_t *info, uint32_t usage, void **bi
 	Bitmap *b;
 	(void)hdc; (void)usage; (void)section; (void)offset;
 	if (bits) *bits = NULL;
-	if (!info) { lastError = ERROR_INVALID_PARAMETER; return NULL; }
+	if (!info) return NULL;
 	memcpy(&width, info + 4, 4);
 	memcpy(&height, info + 8, 4);
 	memcpy(&bitCount, info + 14, 2);
 	memcpy(&compression, info + 16, 4);
-	if (bitCount != 24 || compression != 0) { lastError = ERROR_INVALID_PARAMETER; return NULL; }
+	if (bitCount != 24 || compression != 0) return NULL;
 	b = newBitmap(width, height);
 	if (b && bits) *bits = b->bits;
 	return b;
@@ -304,8 +263,8 @@ static BOOL blit(void *hdcDest, int x, int y, int width, int height, void *hdcSr
 	Dc *dst = asDc(hdcDest), *src = asDc(hdcSrc);
 	Bitmap *to, *from;
 	int i, j, sx, sy;
-	if (!dst || !src) { lastError = ERROR_INVALID_HANDLE; return 0; }
-	if (rop != SRCCOPY || width <= 0 || height <= 0 || wSrc <= 0 || hSrc <= 0) { lastError = ERROR_INVALID_PARAMETER; return 0; }
+	if (!dst || !src) return 0;
+	if (rop != SRCCOPY || width <= 0 || height <= 0 || wSrc <= 0 || hSrc <= 0) return 0;
 	to = dst->bitmap;
 	from = src->bitmap;
 	for (j = 0; j < height; j++) {
@@ -426,36 +385,23 @@ static Bitmap *decodeBmp(const uint8_t *data, long size)
 	return b;
 }
 
-/* Only a bitmap loaded from a file (IMAGE_BITMAP, LR_LOADFROMFILE); cx and cy of 0 keep its size. */
+/* Only a bitmap loaded from a file (IMAGE_BITMAP, LR_LOADFROMFILE), at its own size: cx and cy
+   are not read (NativeDesktop.LoadBitmapFile passes 0, 0). */
 void *LoadImageW(void *instance, const uint16_t *name, uint32_t type, int32_t cx, int32_t cy, uint32_t flags)
 {
 	char *path;
 	uint8_t *data;
 	long size = 0;
-	Bitmap *b, *scaled;
-	Dc *from, *to;
-	(void)instance;
-	if (type != 0 || !(flags & LR_LOADFROMFILE) || !name) { lastError = ERROR_INVALID_PARAMETER; return NULL; }
+	Bitmap *b;
+	(void)instance; (void)cx; (void)cy;
+	if (type != 0 || !(flags & LR_LOADFROMFILE) || !name) return NULL;
 	path = pathFromWide(name);
 	data = path ? readFile(path, &size) : NULL;
 	free(path);
-	if (!data) { lastError = ERROR_FILE_NOT_FOUND; return NULL; }
+	if (!data) return NULL;
 	b = decodeBmp(data, size);
 	free(data);
-	if (!b) { lastError = ERROR_BAD_FORMAT; return NULL; }
-	if ((cx == 0 || cx == b->width) && (cy == 0 || cy == b->height)) return b;
-	scaled = newBitmap(cx ? cx : b->width, cy ? cy : b->height);
-	from = newDc(0);
-	to = newDc(0);
-	if (scaled && from && to) {
-		from->bitmap = b;
-		to->bitmap = scaled;
-		blit(to, 0, 0, scaled->width, scaled->height, from, 0, 0, b->width, b->height, SRCCOPY);
-	}
-	DeleteDC(from);
-	DeleteDC(to);
-	DeleteObject(b);
-	return scaled;
+	return b;
 }
 
 /* ---- gdi32 and user32: text ---- */
@@ -464,9 +410,9 @@ void *LoadImageW(void *instance, const uint16_t *name, uint32_t type, int32_t cx
 void *CreateFontIndirectW(const int32_t *logFont)
 {
 	Font *f;
-	if (!logFont) { lastError = ERROR_INVALID_PARAMETER; return NULL; }
+	if (!logFont) return NULL;
 	f = calloc(1, sizeof(Font));
-	if (!f) { lastError = ERROR_NOT_ENOUGH_MEMORY; return NULL; }
+	if (!f) return NULL;
 	f->kind = KIND_FONT;
 	f->height = logFont[0] < 0 ? -logFont[0] : logFont[0];
 	if (f->height == 0) f->height = stockFont.height;
@@ -519,30 +465,17 @@ static void fillCell(Bitmap *b, const RECT *clip, int left, int top, int width, 
 int32_t DrawTextW(void *hdc, const uint16_t *text, int32_t length, RECT *rect, uint32_t format)
 {
 	Dc *dc = asDc(hdc);
-	int cellHeight, cellWidth, column = 0, line = 0, widest = 0, i;
-	if (!dc || !rect || !text) { lastError = ERROR_INVALID_PARAMETER; return 0; }
-	if (length < 0) for (length = 0; text[length]; length++) {}
+	int cellHeight, cellWidth, i;
+	if (!dc || !rect || !text) return 0;
 	cellHeight = dc->font->height;
 	cellWidth = cellHeight / 2 > 0 ? cellHeight / 2 : 1;
-	for (i = 0; i < length; i++) {
-		uint16_t c = text[i];
-		if (c == '\r' || c == '\n') {
-			if (c == '\r' && i + 1 < length && text[i + 1] == '\n') i++;
-			line++;
-			column = 0;
-			continue;
-		}
-		if (!(format & DT_CALCRECT)) {
-			int blank = c == ' ' || c == '\t';
-			if (!blank || dc->backMode == OPAQUE)
-				fillCell(dc->bitmap, rect, rect->left + column * cellWidth, rect->top + line * cellHeight, cellWidth, cellHeight, blank ? dc->back : dc->text);
-		}
-		column++;
-		if (column > widest) widest = column;
-	}
 	if (format & DT_CALCRECT) {
-		rect->right = rect->left + widest * cellWidth;
-		rect->bottom = rect->top + (length > 0 ? line + 1 : 0) * cellHeight;
+		rect->right = rect->left + length * cellWidth;
+		rect->bottom = rect->top + (length > 0 ? cellHeight : 0);
+	} else {
+		for (i = 0; i < length; i++)
+			if (text[i] != ' ' && text[i] != '\t')
+				fillCell(dc->bitmap, rect, rect->left + i * cellWidth, rect->top, cellWidth, cellHeight, dc->text);
 	}
-	return (length > 0 ? line + 1 : 0) * cellHeight;
+	return length > 0 ? cellHeight : 0;
 }
