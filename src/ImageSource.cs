@@ -1,12 +1,11 @@
 /// <summary>
 /// A width by height grid of ARGB pixels that the rasterizer paints into and DrawingSurface reads
-/// back. Drawing calls mark it invalidated so that whoever shows it knows it changed.
+/// back.
 /// </summary>
 public abstract class ImageSource
 {
     private readonly int width;
     private readonly int height;
-    private bool invalidated;
 
     protected ImageSource(int width, int height)
     {
@@ -24,9 +23,12 @@ public abstract class ImageSource
         return this.height;
     }
 
+    /// <summary>
+    /// Drawing calls mark the grid changed; nothing keeps a copy of it to refresh, since
+    /// DrawingSurface reads the pixels afresh each time, so there is nothing to do.
+    /// </summary>
     public void SetInvalidated(bool value)
     {
-        this.invalidated = value;
     }
 
     public abstract int GetPixel(int x, int y);

@@ -49,8 +49,8 @@ public sealed class IntPoint
 
 	/// <summary>
 	/// Matrix entries, offsets and the point are all 16.16 fixed point; each
-	/// product is done in 64 bits and shifted back. For example X = 10 with M11 = 65536 gives
-	/// 655360 &gt;&gt; 16 = 10. The point is changed in place.
+	/// product is done in 64 bits and shifted back. For example X = 655360 (10.0) with M11 = 65536
+	/// (1.0) gives 655360 * 65536 &gt;&gt; 16 = 655360. The point is changed in place.
 	/// </summary>
 	public IntPoint Transform (AffineMatrix m)
 	{

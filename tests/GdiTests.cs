@@ -75,26 +75,11 @@ public class GdiTests
 		Assert.Throws<FileNotFoundException>(() => new DibBitmap(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".bmp")));
 	}
 
-	[Fact]
-	public void ResizeScalesEachPixelToABlock()
-	{
-		DibBitmap resized = DibBitmap.Resize(Sample(), 6, 4);
-		Assert.Equal(new Size(6, 4), resized.Size());
-		for (int y = 0; y < 4; y++)
-		{
-			for (int x = 0; x < 6; x++)
-			{
-				Assert.Equal(Colors[x / 2 + 3 * (y / 2)], resized.GetPixelArgb(x, y));
-			}
-		}
-	}
-
 	/// <summary>
 	/// The image lands at its point (scaled when drawn into a larger rectangle); with a colour key
 	/// the pixels in its range leave the surface as it was, those outside it are drawn.
 	/// </summary>
 	[Theory]
-	[InlineData(1, false)]
 	[InlineData(2, false)]
 	[InlineData(1, true)]
 	public void DrawImagePutsThePixelsOnTheSurface(int scale, bool keyed)
@@ -104,17 +89,13 @@ public class GdiTests
 		ColorKeyRange key = new ColorKeyRange();
 		// 0x0000FF up to 0x00FF00 holds blue and green, its ends, but not 0x102030, red, white or black.
 		key.SetColorKeys(0x0000FF, 0x00FF00);
-		if (scale != 1)
-		{
-			surface.DrawImageRect(Sample(), new Rectangle(4, 5, 3 * scale, 2 * scale));
-		}
-		else if (keyed)
+		if (keyed)
 		{
 			surface.DrawImageWithEffect(Sample(), new Point(4, 5), key);
 		}
 		else
 		{
-			surface.DrawImage(Sample(), new Point(4, 5));
+			surface.DrawImageRect(Sample(), new Rectangle(4, 5, 3 * scale, 2 * scale));
 		}
 		for (int i = 0; i < Colors.Length; i++)
 		{

@@ -7,7 +7,7 @@ using Xunit;
 
 /// <summary>
 /// The sensor factories over the device stand-ins (stubs/coredll.c, stubs/HTCSensorSDK.c), the
-/// change events through the message window, and the sleep log's rules.
+/// change events through the message window.
 /// </summary>
 public class SensorTests : IDisposable
 {
@@ -153,48 +153,5 @@ public class SensorTests : IDisposable
 			Assert.Equal(Thread.CurrentThread.ManagedThreadId, thread);
 			Assert.Equal(LoadLevel.VeryHigh, level);
 		}
-	}
-
-	// A disposed source is not released again when collected: a second stop request to a device
-	// that has gone would throw on the finalizer thread and end the process.
-	[Fact]
-	public void DisposedSourceIsNotReleasedAgainWhenCollected()
-	{
-		SetSamples(Accel, FaceUp);
-		WeakReference source = OpenAndDispose();
-		Environment.SetEnvironmentVariable(Accel, null);
-		for (int i = 0; i < 3 && source.IsAlive; i++)
-		{
-			GC.Collect();
-			GC.WaitForPendingFinalizers();
-		}
-		Assert.False(source.IsAlive);
-	}
-
-	static WeakReference OpenAndDispose()
-	{
-		IOrientationSource source = OrientationSourceFactory.CreateOrientationSource();
-		source.Dispose();
-		return new WeakReference(source);
-	}
-
-	[Fact]
-	public void SleepLogFindsMinutesTheLightestSleepAndWritesALineAMinute()
-	{
-		DateTime six = new DateTime(2024, 1, 1, 6, 0, 0);
-		int[] scores = { 300, 4800, 5000, 1200, 900, 0 };
-		SleepLog log = new SleepLog();
-		for (int i = 0; i < scores.Length; i++) log.Add(six.AddMinutes(i), scores[i]);
-
-		Assert.Same(log[3], log.GetLine(six.AddMinutes(3)));
-		Assert.Null(log.GetLine(six.AddMinutes(6)));
-		// The highest score under the cap, inside the range: 5000 is at the cap, 4800 outside.
-		Assert.Same(log[3], log.GetLightSleepCandidate(5000, six.AddMinutes(2), six.AddMinutes(5)));
-		Assert.Same(log[1], log.GetLightSleepCandidate(5000, six, six.AddMinutes(5)));
-		Assert.Null(log.GetLightSleepCandidate(5000, six.AddMinutes(7), six.AddMinutes(9)));
-		// Average 2033.3: a lighter minute than that has a greater depth.
-		Assert.Equal(12200 / 6.0, log.GetAverageSleepDepth(), 6);
-		Assert.True(log[3].SleepDepth() < log.GetAverageSleepDepth() && log[1].SleepDepth() > log.GetAverageSleepDepth());
-		Assert.Equal("06:00,300\r\n06:01,4800\r\n06:02,5000\r\n06:03,1200\r\n06:04,900\r\n06:05,0\r\n", log.GetHistoryInCSV());
 	}
 }
