@@ -262,10 +262,9 @@ public class MainFormTests : IDisposable
 	{
 		Open();
 		ShowGraphOverANight(3000);
-		string png = Path.Combine(Path.GetTempPath(), "sleepsense-test-graph.png");
-		string csv = Path.Combine(Path.GetTempPath(), "sleepsense-test-log.csv");
-		File.Delete(png);
-		File.Delete(csv);
+		// Names of this run's own, so that two runs at once do not share the files.
+		string png = Path.Combine(Path.GetTempPath(), "sleepsense-graph-" + Guid.NewGuid() + ".png");
+		string csv = Path.Combine(Path.GetTempPath(), "sleepsense-log-" + Guid.NewGuid() + ".csv");
 		AnswerDialogsWith(png);
 		Call("menuItemSettingsSaveGraph_Click");
 		AnswerDialogsWith(csv);
