@@ -268,15 +268,20 @@ public class MainFormTests : IDisposable
 		AnswerDialogsWith(png);
 		Call("menuItemSettingsSaveGraph_Click");
 		AnswerDialogsWith(csv);
+		int logged = Log.Count;
 		Call("menuItemSettingsSaveLog_Click");
 
 		using (Bitmap graph = new Bitmap(png))
 		{
 			Assert.Equal(ImageFormat.Png.Guid, graph.RawFormat.Guid);
-			int colours = Enumerable.Range(0, graph.Width).Select(x => graph.GetPixel(x, graph.Height - 2).ToArgb()).Distinct().Count();
-			Assert.True(colours > 1);
+			// The white curve's highest point is the last minute's 3000 of 5000, wherever a minute
+			// that turned while saving moves the curve across; a blank graph has no such row.
+			int bottom = graph.Height - 1, peak = bottom - 3000 * bottom / 5000;
+			int top = Enumerable.Range(0, graph.Height).FirstOrDefault(y => Enumerable.Range(0, graph.Width).Any(x => graph.GetPixel(x, y).GetBrightness() > 0.9f));
+			Assert.InRange(top, peak - 2, peak + 2);
 		}
-		Assert.Equal(Log.Count, File.ReadAllLines(csv).Length);
+		// A line a minute: the minute may turn while the log is saved, adding a line.
+		Assert.InRange(File.ReadAllLines(csv).Length, logged, Log.Count);
 		File.Delete(png);
 		File.Delete(csv);
 	}

@@ -18,7 +18,7 @@ public class NumbersTests
 	};
 
 	[Fact]
-	public void Every_token_reads_a_string()
+	public void EveryTokenReadsAString()
 	{
 		foreach (int token in Tokens)
 		{
@@ -29,7 +29,7 @@ public class NumbersTests
 	}
 
 	[Fact]
-	public void Formats_from_the_table_format_their_values()
+	public void FormatsFromTheTableFormatTheirValues()
 	{
 		// The status line's hours and two-digit minutes, and Vector3's three places.
 		Assert.Equal("7", (7).ToString(StringResources.ReadResourceString(-156588283)));
@@ -45,7 +45,7 @@ public class NumbersTests
 	[InlineData("-0.25", -16384)]
 	[InlineData("3", 196608)]
 	[InlineData("2.5E-1", 16384)]
-	public void Fixed16_parses_to_16_16(string text, int raw)
+	public void Fixed16ParsesTo1616(string text, int raw)
 	{
 		Assert.Equal(raw, Fixed16.Parse(text).rawValue);
 	}
@@ -57,7 +57,7 @@ public class NumbersTests
 	[InlineData("-1.25", -20971520L, "-1.25")]
 	[InlineData("2", 33554432L, "2")]
 	[InlineData("1.5E1", 251658240L, "15")]
-	public void FixedPoint_parses_to_8_24_and_prints(string text, long raw, string printed)
+	public void FixedPointParsesTo824AndPrints(string text, long raw, string printed)
 	{
 		FixedPoint value = FixedPoint.Parse(text);
 		Assert.Equal(raw, value.Value);
@@ -67,13 +67,13 @@ public class NumbersTests
 	[Theory]
 	[InlineData(new[] { 3, 1, 3, 5 }, "3")]
 	[InlineData(new[] { 5, 2, 5, -1, 2, 7 }, "2,5")]
-	public void FindModes_gives_the_most_frequent_values_in_order(int[] values, string modes)
+	public void FindModesGivesTheMostFrequentValuesInOrder(int[] values, string modes)
 	{
 		Assert.Equal(modes, string.Join(",", ModeFinder.FindModes(values).Cast<string>()));
 	}
 
 	[Fact]
-	public void FindModes_with_no_repeated_value_gives_the_table_answer()
+	public void FindModesWithNoRepeatedValueGivesTheTableAnswer()
 	{
 		ArrayList modes = ModeFinder.FindModes(new[] { 4, 1, 2 });
 		Assert.Equal(new object[] { StringResources.ReadResourceString(-156589245) }, modes.ToArray());
@@ -85,7 +85,7 @@ public class NumbersTests
 	[InlineData(0, true)]
 	[InlineData(-30 * 60 - 1, false)]
 	[InlineData(1, false)]
-	public void TimeWindow_includes_both_ends(int seconds, bool within)
+	public void TimeWindowIncludesBothEnds(int seconds, bool within)
 	{
 		DateTime alarm = new DateTime(2024, 1, 2, 8, 0, 0);
 		Assert.Equal(within, TimeWindow.IsWithinWindow(alarm, alarm.AddSeconds(seconds)));
@@ -100,7 +100,7 @@ public class NumbersTests
 	[InlineData(1, 1, -2, DeviceOrientation.NegativeZ)]
 	// A tie of X with Z falls through to Z.
 	[InlineData(1, 0, 1, DeviceOrientation.PositiveZ)]
-	public void GetDominantDirection_picks_the_largest_axis(double x, double y, double z, DeviceOrientation expected)
+	public void GetDominantDirectionPicksTheLargestAxis(double x, double y, double z, DeviceOrientation expected)
 	{
 		Assert.Equal(expected, new Vector3(x, y, z).GetDominantDirection());
 	}
