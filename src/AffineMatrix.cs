@@ -42,7 +42,8 @@ public sealed class AffineMatrix
 
 	public override int GetHashCode()
 	{
-		return base.GetHashCode();
+		// Built from the same six terms that Equals compares, so equal matrices hash alike.
+		return this.M11 ^ this.M12 << 5 ^ this.M21 << 10 ^ this.M22 << 15 ^ this.OffsetX << 20 ^ this.OffsetY << 25;
 	}
 
 	public void SetValues(int v00, int v11, int v01, int v10, int offsetx, int offsety)
@@ -66,6 +67,10 @@ public sealed class AffineMatrix
 		return this.Multiply(new AffineMatrix(num2, num2, num, -num, 0, 0));
 	}
 
+	/// <summary>
+	/// Post-multiplies a shear, not a translation: x goes into M21 and y into M22. SkewWith builds
+	/// its skew with it; Translate moves the offsets.
+	/// </summary>
 	public AffineMatrix SetTranslation(int x, int y)
 	{
 		return this.Multiply(new AffineMatrix(65536, 65536, x, y, 0, 0));

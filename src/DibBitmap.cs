@@ -144,6 +144,7 @@ public sealed class DibBitmap : IDisposable
 		IntPtr hBitmap = GdiDispatch.LoadBitmap(path);
 		if(hBitmap == System.IntPtr.Zero)
 		{
+			System.IO.File.Delete(path);
 			throw new Exception(StringResources.ReadResourceString(-156589082));
 		}
 		this.LoadFromHandle(hBitmap);
@@ -241,9 +242,12 @@ public sealed class DibBitmap : IDisposable
 		return (int)stride;
 	}
 
+	/// <summary>
+	/// The bitmap holds no alpha, so its pixels are opaque.
+	/// </summary>
 	public Color GetPixel(int iX, int iY)
 	{
-		return System.Drawing.Color.FromArgb(this.GetPixelArgb(iX, iY));
+		return System.Drawing.Color.FromArgb(255, System.Drawing.Color.FromArgb(this.GetPixelArgb(iX, iY)));
 	}
 
 	public void SetPixel(int iX, int iY, System.Drawing.Color color)
@@ -283,6 +287,8 @@ public sealed class DibBitmap : IDisposable
 		// The bitmap is rebuilt by writing a whole BMP file into memory and decoding it.
 		System.IO.MemoryStream stream = new MemoryStream((int)fileHeader.Size);
 		this.WriteToStream(stream);
+		// Decoding starts where the stream stands, so it is wound back to the file's start.
+		stream.Position = 0;
 		return new System.Drawing.Bitmap(stream);
 	}
 

@@ -647,7 +647,9 @@ public sealed class DrawingSurface
 	{
 		lock(this)
 		{
-			graphics.DrawImage(_surface.Device().ToBitmap(), x, y);
+			System.Drawing.Bitmap img = _surface.Device().ToBitmap();
+			graphics.DrawImage(img, x, y);
+			img.Dispose();
 		}
 	}
 

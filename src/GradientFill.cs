@@ -27,11 +27,12 @@ public class GradientFill : IRenderTarget
 
 	public GradientFill(FloatPoint point1, FloatPoint point2, Color color1, Color color2)
 	{
-		// The rectangle is the box spanned by the two points in any order, and the angle follows
-		// its diagonal; equal X values give 90 degrees and two equal points give 0.
+		// The rectangle is the box spanned by the two points in any order, and the angle points from
+		// the first to the second: a second point left of the first gives 180 degrees, one straight
+		// above it -90, and two equal points give 0.
 		float width = System.Math.Abs(point2.X() - point1.X());
 		float height = System.Math.Abs(point2.Y() - point1.Y());
-		this.SetGradient(new RectangleF(System.Math.Min(point1.X(), point2.X()), System.Math.Min(point1.Y(), point2.Y()), width, height), color1, color2, (float)(180.0 * System.Math.Atan2((double)height, (double)width) / System.Math.PI));
+		this.SetGradient(new RectangleF(System.Math.Min(point1.X(), point2.X()), System.Math.Min(point1.Y(), point2.Y()), width, height), color1, color2, (float)(180.0 * System.Math.Atan2((double)(point2.Y() - point1.Y()), (double)(point2.X() - point1.X())) / System.Math.PI));
 	}
 
 	public GradientFill(Rectangle rect, Color color1, Color color2) : this(rect, color1, color2, 0f)

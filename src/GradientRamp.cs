@@ -63,7 +63,7 @@ public sealed class GradientRamp : Brush
                 break;
             }
         }
-        if (num <= 0 || offset != this.stopOffsets[num])
+        if (num <= 0 || offset != this.stopOffsets[num - 1])
         {
             if (num < this.stopCount)
             {

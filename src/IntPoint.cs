@@ -104,8 +104,7 @@ public sealed class IntPoint
 
 	public override bool Equals(object o)
 	{
-		// A non-IntPoint argument throws InvalidCastException instead of returning false.
-		IntPoint  other = (IntPoint) o;
+		IntPoint  other = o as IntPoint;
 		return (other != null) && (this.X == other.X) && (this.Y == other.Y);
 	}
 
@@ -116,8 +115,7 @@ public sealed class IntPoint
 
 	public override int GetHashCode()
 	{
-		// Uses reference identity, so equal points may hash differently, which breaks hash-based
-		// collections.
-		return base.GetHashCode();
+		// From the coordinates that Equals compares, so equal points hash alike.
+		return X ^ Y << 16 ^ (int)((uint)Y >> 16);
 	}
 }

@@ -410,7 +410,7 @@ public sealed class MainForm : System.Windows.Forms.Form {
         get {
             DateTime now = DateTime.Now;
             // Seconds are zeroed so every tick within the same minute finds the same key.
-            return new DateTime(now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, 0);
+            return new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0);
         }
     }
     private void menuItemSettingsQuit_Click(object sender, EventArgs e) {
@@ -500,6 +500,7 @@ public sealed class MainForm : System.Windows.Forms.Form {
             this.isGraphDisplaied = true;
             SetViewButton("Hide Graph");
             this.menuItemGraph.Text = "Hide Graph";
+            if(pictureBox.Image != null) pictureBox.Image.Dispose();
             pictureBox.Image = GetGraphBitmap();
             // Showing the graph turns the screen off through the power key; the timers keep
             // running.
@@ -632,7 +633,9 @@ public sealed class MainForm : System.Windows.Forms.Form {
                 blinker_Tick(sender, e);
             }
         }
-        // The graph is redrawn every five minutes whether or not the alarm fired.
+        // The graph is redrawn every five minutes whether or not the alarm fired; the old one is
+        // disposed.
+        if(pictureBox.Image != null) pictureBox.Image.Dispose();
         pictureBox.Image = GetGraphBitmap();
     }
     private void blinker_Tick(object sender, EventArgs e) {

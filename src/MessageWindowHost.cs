@@ -77,9 +77,12 @@ internal abstract class MessageWindowHost : IDisposable
 
     protected virtual void ReleaseResources(bool disposing)
     {
-        StopThread();
+        if (disposing)
+        {
+            StopThread();
+        }
 
-        if (receiver != null)
+        if (disposing && receiver != null)
         {
             receiver.Dispose();
             receiver = null;
@@ -88,8 +91,8 @@ internal abstract class MessageWindowHost : IDisposable
 
     ~MessageWindowHost()
     {
-        // The finalizer passes false, but ReleaseResources still stops the thread and disposes the
-        // receiver.
+        // The finalizer passes false, so ReleaseResources leaves the thread and the receiver's
+        // window, which belong to other threads, alone.
         Dispose(false);
     }
 

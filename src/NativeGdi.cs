@@ -111,8 +111,10 @@ public sealed class NativeGdi
 		IntPtr bitmap = NativeGdi.LoadDIBitmap(fileName);
 		if (!(bitmap != IntPtr.Zero))
 		{
-			// The DC obtained here is passed straight through and is not released in this method.
-			return NativeGdi.LoadBitmapFromFilename(NativeGdi.GetDC(IntPtr.Zero), fileName);
+			// The screen DC is released once the image loader is done with it.
+			IntPtr dc = NativeGdi.GetDC(IntPtr.Zero);
+			bitmap = NativeGdi.LoadBitmapFromFilename(dc, fileName);
+			NativeGdi.ReleaseDC(IntPtr.Zero, dc);
 		}
 		return bitmap;
 	}

@@ -18,9 +18,14 @@ internal sealed class NativeOrientationSensor : OrientationMonitorBase
 	[DllImport("coredll", EntryPoint = "EventModify", SetLastError = true)]
 	private static extern bool EventModify(IntPtr hEvent, uint function);
 
+	/// <summary>
+	/// The base constructor reads before the handle is stored, so the starting orientation is read
+	/// again here, from the sensor itself.
+	/// </summary>
 	private NativeOrientationSensor(IntPtr handle)
 	{
 		this.handle = handle;
+		this.currentOrientation = this.GetAcceleration().GetDominantDirection();
 	}
 
 	protected override void ReleaseResources(bool disposing)

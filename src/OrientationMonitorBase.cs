@@ -83,7 +83,10 @@ internal abstract partial class OrientationMonitorBase : MessageWindowHost, IDis
 	protected override void ReleaseResources(bool disposing)
 	{
 		base.ReleaseResources(disposing);
-		this.StopThread();
+		if (disposing)
+		{
+			this.StopThread();
+		}
 	}
 
 	protected override void OnMessageReceived()

@@ -137,7 +137,7 @@ public sealed class PathRasterizer : PathBuilder
         edgeCount = 0;
         this.fillRule = fillRule;
         this.matrix = matrix;
-        geometry.Accept(this);
+        (matrix == null ? geometry : new PathGeometry(geometry, matrix)).Accept(this);
         this.matrix = null;
         RadixSort(edges, sortBuffer, edgeCount);
     }
@@ -234,14 +234,15 @@ public sealed class PathRasterizer : PathBuilder
         {
             if (j >= 0)
             {
-                // Packed edge: row in pixels from bit 17, clamped sub-column from bit 1, direction
-                // in bit 0. Sorting as ints orders edges by row, then by x.
-                edges[edgeCount++] = ((j / 4) << 17) | (System.Math.Max(0, System.Math.Min(GetWidth() * 16 - 1, k)) << 1) | bd;
-
+                // A full edge array takes no more edges, from this segment or any later one.
                 if (edgeCount >= 65535)
                 {
                     return;
                 }
+
+                // Packed edge: row in pixels from bit 17, clamped sub-column from bit 1, direction
+                // in bit 0. Sorting as ints orders edges by row, then by x.
+                edges[edgeCount++] = ((j / 4) << 17) | (System.Math.Max(0, System.Math.Min(GetWidth() * 16 - 1, k)) << 1) | bd;
             }
 
             // Bresenham-style step: accumulate the x span and move k by whole columns each time dy

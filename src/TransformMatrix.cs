@@ -50,7 +50,7 @@ public sealed class TransformMatrix
 	/// </summary>
 	public override int GetHashCode() 
 	{
-		return base.GetHashCode();
+		return matrix.GetHashCode();
 	}
 
 	public bool IsInvertible() 

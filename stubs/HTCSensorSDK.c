@@ -13,8 +13,7 @@
  * Samples: a line per sample, "x y z light": x, y and z are the tilt sensor's raw counts (1000
  * counts = 9.8 m/s^2), light the light sensor's raw count (a missing number reads as 0; lines
  * holding no number are skipped). The sensors are told apart by the handle HTCSensorOpen gave; a
- * read with a null handle goes to the sensor opened last (NativeOrientationSensor's base
- * constructor reads before the handle is stored). Each HTCSensorGetDataOutput answers that
+ * read with any other handle finds no open sensor. Each HTCSensorGetDataOutput answers that
  * sensor's next sample and then stays on the last; HTCSensorOpen starts the sensor's samples
  * again at the first.
  */
@@ -40,7 +39,6 @@ static const char *samplePath(void)
 /* Per sensor: whether it is open and the sample it reads next. */
 static int opened[3];
 static int next[3];
-static int lastOpened;
 
 static void *openSensor(int32_t kind)
 {
@@ -50,7 +48,6 @@ static void *openSensor(int32_t kind)
 	}
 	opened[kind] = 1;
 	next[kind] = 0;
-	lastOpened = kind;
 	fprintf(stderr, "HTCSensorSDK: HTCSensorOpen(%s) -> 0x%x\n", sensorNames[kind], HANDLE_BASE + kind);
 	return (void *)(intptr_t)(HANDLE_BASE + kind);
 }
@@ -70,7 +67,7 @@ void *HTCSensorOpen(int32_t kind) __attribute__((ifunc("resolveOpen")));
 
 void *HTCSensorGetDataOutput(void *handle, int32_t *out)
 {
-	int kind = handle ? (int)((intptr_t)handle - HANDLE_BASE) : lastOpened;
+	int kind = (int)((intptr_t)handle - HANDLE_BASE);
 	int32_t values[4];
 	int isLast;
 	const char *path = samplePath();

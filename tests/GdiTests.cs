@@ -65,6 +65,7 @@ public class GdiTests
 			for (int i = 0; i < Colors.Length; i++)
 			{
 				Assert.Equal(Colors[i], loaded.GetPixelArgb(i % 3, i / 3));
+				Assert.Equal(Colors[i] | unchecked((int)0xFF000000), loaded.GetPixel(i % 3, i / 3).ToArgb());
 			}
 		}
 	}

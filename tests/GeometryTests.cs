@@ -155,6 +155,21 @@ public class GeometryTests
 		Assert.Equal(new Point(25, 40), pivot[0]);
 	}
 
+	/// <summary>
+	/// Equal matrices and points hash alike, as hashed collections need; a point never equals
+	/// another type.
+	/// </summary>
+	[Fact]
+	public void EqualMatricesAndPointsHashAlike()
+	{
+		TransformMatrix matrix = new TransformMatrix();
+		matrix.Scale(2, 3);
+		matrix.Translate(5, 7);
+		Assert.Equal(matrix.GetHashCode(), matrix.Clone().GetHashCode());
+		Assert.Equal(new IntPoint(3, 4).GetHashCode(), new IntPoint(3, 4).GetHashCode());
+		Assert.False(new IntPoint(3, 4).Equals("(3, 4)"));
+	}
+
 	[Theory]
 	[InlineData("none", true, true)]
 	[InlineData("translate", false, true)]

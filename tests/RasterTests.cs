@@ -41,6 +41,7 @@ public class RasterTests
 	[Theory]
 	[InlineData("horizontal", 41, 35, 138, 35)]
 	[InlineData("two points", 41, 21, 138, 48)]
+	[InlineData("two points back", 138, 48, 41, 21)]
 	[InlineData("radial", 90, 35, 41, 21)]
 	public void GradientRunsFromEndToEndOfItsRectangle(string kind, int redX, int redY, int blueX, int blueY)
 	{
@@ -50,6 +51,7 @@ public class RasterTests
 		{
 			case "horizontal": fill = new LinearGradient(box, Color.Red, Color.Blue); break;
 			case "two points": fill = new GradientFill(new Point(40, 20), new Point(140, 50), Color.Red, Color.Blue); break;
+			case "two points back": fill = new GradientFill(new Point(140, 50), new Point(40, 20), Color.Red, Color.Blue); break;
 			default: fill = new GradientFill2(box, Color.Red, Color.Blue); break;
 		}
 		DrawingSurface surface = GeometryTests.White(180, 80);
@@ -88,6 +90,23 @@ public class RasterTests
 		}
 		Near(Color.Red, Px(surface, inX, inY));
 		Near(Color.White, Px(surface, outX, outY));
+	}
+
+	/// <summary>
+	/// A path crossing more quarter rows than the edge array holds (ten segments of 8000) is cut
+	/// off, not written past.
+	/// </summary>
+	[Fact]
+	public void PathWithMoreEdgesThanTheArrayHoldsIsCutOff()
+	{
+		DrawingSurface surface = GeometryTests.White(20, 2000);
+		PathData path = new PathData();
+		path.Geometry.MoveTo(new IntPoint(0, 0));
+		for (int i = 1; i <= 10; i++)
+		{
+			path.Geometry.LineTo(new IntPoint((i % 2) * (10 << 16), (i % 2) * (2000 << 16)));
+		}
+		Assert.Null(Record.Exception(() => surface.DrawShapePath(new SolidColorSource(Color.Red.ToArgb()), path)));
 	}
 
 	static PathData Triangle()

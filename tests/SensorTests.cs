@@ -103,6 +103,10 @@ public class SensorTests : IDisposable
 		using (IOrientationSource tilt = OrientationSourceFactory.CreateOrientationSource())
 		{
 			Assert.Equal(9.8, tilt.GetAcceleration().GetZ(), 6);
+			// Face up from its first reading: the polling thread finds no change to report.
+			int changed = 0;
+			tilt.AddOrientationChangedHandler(delegate { changed++; });
+			Assert.False(Pump(() => changed > 0, 3500));
 		}
 	}
 
