@@ -6,9 +6,9 @@ using System.Runtime.InteropServices;
 [StructLayout(LayoutKind.Sequential)]
 internal struct AccelerationReading
 {
-	public int ub;
+	public int X;
 
-	public int uc;
+	public int Y;
 
-	public int ud;
+	public int Z;
 }

@@ -62,8 +62,8 @@ public sealed class AffineMatrix
 	/// </summary>
 	public AffineMatrix SetRotation(int radians)
 	{
-		int num = MathUtil.ej(radians);
-		int num2 = MathUtil.ek(radians);
+		int num = MathUtil.Sin(radians);
+		int num2 = MathUtil.Cos(radians);
 		return this.Multiply(new AffineMatrix(num2, num2, num, -num, 0, 0));
 	}
 

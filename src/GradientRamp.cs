@@ -23,14 +23,14 @@ public sealed class GradientRamp : Brush
     {
         // A zero-width or zero-height box is widened by one unit so that later divisions by its
         // size do not divide by zero.
-        this.spaceMap.__n803cfe2d93310a51493804c7(x0, y0, ((x1 == x0) ? (x0 + 1) : x1), ((y1 == y0) ? (y0 + 1) : y1));
+        this.spaceMap.SetCorners(x0, y0, ((x1 == x0) ? (x0 + 1) : x1), ((y1 == y0) ? (y0 + 1) : y1));
         this.ep = new AffineMatrix();
         this.ep.Translate(-(x0 + x1) / 2, -(y0 + y1) / 2);
         this.ep.SetRotation(-angle);
         this.gradientType = linearGradientType;
-        int halfWidth = MathUtil.em(MathUtil.Divide(this.spaceMap.GetHeight(), ((this.spaceMap.GetWidth() == 0) ? 1 : this.spaceMap.GetWidth())));
+        int halfWidth = MathUtil.Atan(MathUtil.Divide(this.spaceMap.GetHeight(), ((this.spaceMap.GetWidth() == 0) ? 1 : this.spaceMap.GetWidth())));
         int diagonal = IntPoint.Hypot(this.spaceMap.GetHeight(), this.spaceMap.GetWidth());
-        this.gradientLength = MathUtil.Multiply(diagonal, MathUtil.Max(MathUtil.Abs(MathUtil.ek(angle - halfWidth)), MathUtil.Abs(MathUtil.ek(angle + halfWidth))));
+        this.gradientLength = MathUtil.Multiply(diagonal, MathUtil.Max(MathUtil.Abs(MathUtil.Cos(angle - halfWidth)), MathUtil.Abs(MathUtil.Cos(angle + halfWidth))));
     }
 
     public override bool IsSolid()

@@ -2,7 +2,7 @@ using System;
 
 /// <summary>
 /// Integer and 16.16 fixed-point arithmetic for the drawing engine. Angles are 16.16 radians;
-/// ToAngle turns 16.16 degrees into one. ej, ek and em are sine, cosine and arctangent.
+/// ToAngle turns 16.16 degrees into one. Sin, Cos and Atan take and give 16.16 values.
 /// </summary>
 public static class MathUtil
 {
@@ -45,17 +45,17 @@ public static class MathUtil
 		return (int)((long)degrees * 74961321 >> 32);
 	}
 
-	public static int ej(int angle)
+	public static int Sin(int angle)
 	{
 		return (int)Math.Round(Math.Sin(angle / 65536.0) * 65536.0);
 	}
 
-	public static int ek(int angle)
+	public static int Cos(int angle)
 	{
 		return (int)Math.Round(Math.Cos(angle / 65536.0) * 65536.0);
 	}
 
-	public static int em(int value)
+	public static int Atan(int value)
 	{
 		return (int)Math.Round(Math.Atan(value / 65536.0) * 65536.0);
 	}

@@ -212,18 +212,18 @@ public sealed class PathGeometry
 			int a1 = start + (int)((long)sweep * (i + 1) / pieces);
 			int quarter = (a1 - a0) / 4;
 			// A Bezier's handles for an arc of angle a are 4/3 tan(a / 4) long (87381 is 4/3).
-			int handle = MathUtil.Multiply(87381, MathUtil.Divide(MathUtil.ej(quarter), MathUtil.ek(quarter)));
-			int c0 = MathUtil.ek(a0);
-			int s0 = MathUtil.ej(a0);
-			int c1 = MathUtil.ek(a1);
-			int s1 = MathUtil.ej(a1);
+			int handle = MathUtil.Multiply(87381, MathUtil.Divide(MathUtil.Sin(quarter), MathUtil.Cos(quarter)));
+			int c0 = MathUtil.Cos(a0);
+			int s0 = MathUtil.Sin(a0);
+			int c1 = MathUtil.Cos(a1);
+			int s1 = MathUtil.Sin(a1);
 			this.BezierTo(new IntPoint(cx + MathUtil.Multiply(rx, c0 - MathUtil.Multiply(handle, s0)), cy + MathUtil.Multiply(ry, s0 + MathUtil.Multiply(handle, c0))), new IntPoint(cx + MathUtil.Multiply(rx, c1 + MathUtil.Multiply(handle, s1)), cy + MathUtil.Multiply(ry, s1 - MathUtil.Multiply(handle, c1))), new IntPoint(cx + MathUtil.Multiply(rx, c1), cy + MathUtil.Multiply(ry, s1)));
 		}
 	}
 
 	private static IntPoint PointAt(int cx, int cy, int rx, int ry, int angle)
 	{
-		return new IntPoint(cx + MathUtil.Multiply(rx, MathUtil.ek(angle)), cy + MathUtil.Multiply(ry, MathUtil.ej(angle)));
+		return new IntPoint(cx + MathUtil.Multiply(rx, MathUtil.Cos(angle)), cy + MathUtil.Multiply(ry, MathUtil.Sin(angle)));
 	}
 
 	public static PathGeometry CreateLine(int x0, int y0, int x1, int y1)

@@ -24,7 +24,7 @@ public sealed class RectangleValues
     /// <summary>
     /// Sets the rectangle from two corners, (x0, y0) and (x1, y1).
     /// </summary>
-    public void __n803cfe2d93310a51493804c7(int x0, int y0, int x1, int y1)
+    public void SetCorners(int x0, int y0, int x1, int y1)
     {
         this.x = x0;
         this.y = y0;

@@ -6,5 +6,5 @@ using System.Runtime.InteropServices;
 [StructLayout(LayoutKind.Sequential)]
 internal struct SensorReading
 {
-	public int tw;
+	public int Level;
 }
