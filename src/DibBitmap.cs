@@ -188,11 +188,11 @@ public sealed class DibBitmap : IDisposable
 	public void Fill(System.Drawing.Color color)
 	{
 		int c = color.ToArgb();
-		for(int y=0; y<this.Width(); y++)
+		for(int x=0; x<this.Width(); x++)
 		{
-			for(int x=0; x<this.Height(); x++)
+			for(int y=0; y<this.Height(); y++)
 			{
-				this.SetPixelArgb(y, x, c);
+				this.SetPixelArgb(x, y, c);
 			}
 		}
 	}
@@ -202,8 +202,7 @@ public sealed class DibBitmap : IDisposable
 	/// </summary>
 	public void LoadFromHandle(IntPtr hbmp)
 	{
-		BitmapInfo b;
-		b = default(BitmapInfo);
+		BitmapInfo b = default(BitmapInfo);
 		GdiDispatch.GetObject(hbmp, Marshal.SizeOf(b), ref b);
 		this.Allocate(b.Width, b.Height);
 

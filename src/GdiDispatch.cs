@@ -15,13 +15,13 @@ public sealed class GdiDispatch
 	{
 	}
 
-	public static IntPtr CreateFont(IntPtr p)
+	public static IntPtr CreateFont(IntPtr logFont)
 	{
 		if(_isCE)
 		{
-			return NativeGdi.CreateFontIndirect(p);
+			return NativeGdi.CreateFontIndirect(logFont);
 		}
-		return NativeDesktop.CreateFontIndirect(p);
+		return NativeDesktop.CreateFontIndirect(logFont);
 	}
 
 	public static int SetTextColor(IntPtr hDC, int color)
@@ -76,32 +76,32 @@ public sealed class GdiDispatch
 		}
 	}
 
-	public static bool DeleteObject(IntPtr p)
+	public static bool DeleteObject(IntPtr hObject)
 	{
 		if(_isCE)
 		{
-			return NativeGdi.DeleteObject(p);
+			return NativeGdi.DeleteObject(hObject);
 		} 
-		return NativeDesktop.DeleteObject(p);
+		return NativeDesktop.DeleteObject(hObject);
 	}
 
-	public static IntPtr SelectObject(IntPtr p, IntPtr p2)
+	public static IntPtr SelectObject(IntPtr hdc, IntPtr hObject)
 	{
 		if(_isCE)
 		{
-			return NativeGdi.SelectObject(p, p2);
+			return NativeGdi.SelectObject(hdc, hObject);
 		}
-		return NativeDesktop.SelectObject(p, p2);
+		return NativeDesktop.SelectObject(hdc, hObject);
 	}
 
-	public static int GetObject(IntPtr p, int i, ref BitmapInfo o)
+	public static int GetObject(IntPtr hObject, int size, ref BitmapInfo bitmap)
 	{
 		if(_isCE)
 		{
-			return NativeGdi.GetObject(p, i, ref o);
+			return NativeGdi.GetObject(hObject, size, ref bitmap);
 		}
 
-		return NativeDesktop.GetObject(p, i, ref o);
+		return NativeDesktop.GetObject(hObject, size, ref bitmap);
 
 	}
 
@@ -114,13 +114,13 @@ public sealed class GdiDispatch
 		return NativeDesktop.LoadBitmapFile(file);
 	}
 
-	public static unsafe IntPtr CreateDibSection(IntPtr p, byte * lastError, uint u1, byte * * buf, IntPtr p2, uint u2)
+	public static unsafe IntPtr CreateDibSection(IntPtr hdc, byte * bitmapInfo, uint usage, byte * * bits, IntPtr section, uint offset)
 	{
 		if(_isCE)
 		{
-			return NativeGdi.CreateDIBSection(p, lastError, u1, buf, p2, u2);
+			return NativeGdi.CreateDIBSection(hdc, bitmapInfo, usage, bits, section, offset);
 		}
-		return NativeDesktop.CreateDIBSection(p, lastError, u1, buf, p2, u2);
+		return NativeDesktop.CreateDIBSection(hdc, bitmapInfo, usage, bits, section, offset);
 	}
 
 	public static IntPtr CreateCompatibleBitmap(IntPtr p, int width, int height)
@@ -213,15 +213,15 @@ public sealed class GdiDispatch
 		return NativeDesktop.GetDC(hwnd);
 	}
 
-	public static void ReleaseDc(IntPtr hwnd)
+	public static void ReleaseDc(IntPtr hdc)
 	{
 		if(_isCE)
 		{
-			NativeGdi.ReleaseDC(hwnd);
+			NativeGdi.ReleaseDC(hdc);
 		}
 		else
 		{
-			NativeDesktop.ReleaseDC(hwnd);
+			NativeDesktop.ReleaseDC(hdc);
 		}
 	}
 

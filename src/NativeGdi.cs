@@ -37,10 +37,10 @@ public sealed class NativeGdi
 	private static extern IntPtr LoadDIBitmap(string fileName);
 
 	[DllImport("imageloader.dll", EntryPoint = "LoadBitmapFromResource", CharSet = CharSet.Unicode)]
-	public static extern IntPtr LoadBitmapFromResource(IntPtr dllHandle, uint bmId, string outwardImageType, IntPtr resPath);
+	public static extern IntPtr LoadBitmapFromResource(IntPtr dllHandle, uint bmId, string imageType, IntPtr resPath);
 
 	[DllImport("imageloader.dll", EntryPoint = "LoadBitmapFromFilename", CharSet = CharSet.Unicode)]
-	public static extern IntPtr LoadBitmapFromFilename(IntPtr dllHandle, string filename);
+	public static extern IntPtr LoadBitmapFromFilename(IntPtr hdc, string filename);
 
 	[DllImport("coredll.dll", EntryPoint = "GetLastError")]
 	public static extern int GetLastError();
@@ -109,7 +109,7 @@ public sealed class NativeGdi
 	public static IntPtr LoadBitmapFile(string fileName)
 	{
 		IntPtr bitmap = NativeGdi.LoadDIBitmap(fileName);
-		if (!(bitmap != IntPtr.Zero))
+		if (bitmap == IntPtr.Zero)
 		{
 			// The screen DC is released once the image loader is done with it.
 			IntPtr dc = NativeGdi.GetDC(IntPtr.Zero);

@@ -1,6 +1,0 @@
-/// <summary>
-/// Blend settings a GradientFill only stores and hands back; nothing reads any of it.
-/// </summary>
-public sealed class Border
-{
-}
