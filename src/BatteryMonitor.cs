@@ -30,10 +30,10 @@ internal sealed class BatteryMonitor : PowerMonitorBase
 
     private static double ReadDeviceLevel()
     {
-        IntPtr hDevice0 = NativeDevice.CreateFile(StringResources.ReadResourceString(-156590043), 0, 0, IntPtr.Zero, AccessMode.OpenExisting, 0, IntPtr.Zero);
+        IntPtr device = NativeDevice.CreateFile(StringResources.ReadResourceString(-156590043), 0, 0, IntPtr.Zero, AccessMode.OpenExisting, 0, IntPtr.Zero);
 
         // CreateFile reports failure as INVALID_HANDLE_VALUE (-1).
-        if (hDevice0 == new IntPtr(-1))
+        if (device == new IntPtr(-1))
         {
             throw new InvalidOperationException(StringResources.ReadResourceString(-156590063));
         }
@@ -48,7 +48,7 @@ internal sealed class BatteryMonitor : PowerMonitorBase
             int inBufferSize = 4 * inBuffer.Length;
             int outBufferSize = 4 * outBuffer.Length;
 
-            if (!NativeDevice.DeviceIoControl(hDevice0, 2228228, inBuffer, inBufferSize, outBuffer, outBufferSize, ref bytesReturned, IntPtr.Zero))
+            if (!NativeDevice.DeviceIoControl(device, 2228228, inBuffer, inBufferSize, outBuffer, outBufferSize, ref bytesReturned, IntPtr.Zero))
             {
                 throw new InvalidOperationException(StringResources.ReadResourceString(-156590067));
             }
@@ -56,7 +56,7 @@ internal sealed class BatteryMonitor : PowerMonitorBase
         finally
         {
             // The handle is closed even when the ioctl fails; each reading opens the device again.
-            NativeDevice.CloseHandle(hDevice0);
+            NativeDevice.CloseHandle(device);
         }
 
         return LevelTable[outBuffer[0]];

@@ -31,7 +31,7 @@ internal sealed class HtcSensor : PowerMonitorBase
 	public override double ReadLevel()
 	{
 		// This scales the raw reading linearly. Example: a level of 3600 gives about 3.63.
-		return (double)this.ReadDataOutput().Level / 3600.0 * 3.6298076923076925;
+		return this.ReadDataOutput().Level / 3600.0 * 3.6298076923076925;
 	}
 
 	protected override void ReleaseResources(bool disposing)

@@ -46,10 +46,10 @@ public sealed class MainForm : System.Windows.Forms.Form {
     SleepLog sleepLog = null;
     IOrientationSource orientationSource = null;
     /// <summary>
-    /// Despite the name, true means the motion sound is looping; AlarmStart sets it and AlarmStop
+    /// True while the motion sound is looping; StartMotionSound sets it and StopMotionSound
     /// clears it.
     /// </summary>
-    bool isAlarmDisabled;
+    bool isMotionSoundLooping;
     bool isRecordTaking;
     bool isGraphDisplaied;
     /// <summary>
@@ -251,16 +251,16 @@ public sealed class MainForm : System.Windows.Forms.Form {
     /// <summary>
     /// Guarded so repeated motion ticks start the loop only once.
     /// </summary>
-    private void AlarmStart() {
-        if(!isAlarmDisabled) {
+    private void StartMotionSound() {
+        if(!isMotionSoundLooping) {
             DetectorPlayer.PlayLooping();
-            isAlarmDisabled = true;
+            isMotionSoundLooping = true;
         }
     }
-    private void AlarmStop() {
-        if(isAlarmDisabled) {
+    private void StopMotionSound() {
+        if(isMotionSoundLooping) {
             DeactivatorPlayer.Play();
-            isAlarmDisabled = false;
+            isMotionSoundLooping = false;
         }
     }
     private void PressPowerButton() {
@@ -287,14 +287,14 @@ public sealed class MainForm : System.Windows.Forms.Form {
         _trackBarAlarmVolume.Value = value;
     }
 
-    private string GetStatusInString() {
+    private string GetAlarmButtonText() {
         return this._buttonAlarmStartStop.Text;
     }
     /// <summary>
     /// The button bitmap is picked from the label text, so the text must be exactly "Start" to get
     /// the idle image.
     /// </summary>
-    private void SetStatusInString(string value) {
+    private void SetAlarmButtonText(string value) {
         this._buttonAlarmStartStop.Text = value;
         string fileName = string.Empty;
         if(this._buttonAlarmStartStop.Text == "Start") {
@@ -338,7 +338,7 @@ public sealed class MainForm : System.Windows.Forms.Form {
     protected override void OnLoad(EventArgs e) {
         base.OnLoad(e);
 
-        SetStatusInString("Start");
+        SetAlarmButtonText("Start");
         SetViewButton("Graph");
 
         // Unattended mode and the backlight power requirements keep the device running overnight;
@@ -378,7 +378,7 @@ public sealed class MainForm : System.Windows.Forms.Form {
     protected override void OnClosing(System.ComponentModel.CancelEventArgs e) {
         base.OnClosing(e);
         // Stops sounds and the blinker only if one of them is active.
-        if(blinker.Enabled || isAlarmDisabled) {
+        if(blinker.Enabled || isMotionSoundLooping) {
             StopAlarm();
             DetectorPlayer.Stop();
             DeactivatorPlayer.Stop();
@@ -398,7 +398,7 @@ public sealed class MainForm : System.Windows.Forms.Form {
     /// 0.
     /// </summary>
     private SleepLine GetCurrentSleepLine() {
-        DateTime current = getCurrentAlarm;
+        DateTime current = CurrentMinute;
         SleepLine sleepLine = sleepLog.GetLine(current);
         if(sleepLine == null) {
             sleepLog.Add(current, 0);
@@ -406,7 +406,7 @@ public sealed class MainForm : System.Windows.Forms.Form {
         }
         return sleepLine;
     }
-    private static DateTime getCurrentAlarm {
+    private static DateTime CurrentMinute {
         get {
             DateTime now = DateTime.Now;
             // Seconds are zeroed so every tick within the same minute finds the same key.
@@ -437,15 +437,15 @@ public sealed class MainForm : System.Windows.Forms.Form {
     }
 
     private void _buttonAlarmStartStop_Click(object sender, EventArgs e) {
-        if(GetStatusInString() == "Start") {
+        if(GetAlarmButtonText() == "Start") {
             this.isRecordTaking = true;
-            SetStatusInString(StringResources.ReadResourceString(-156588389));
+            SetAlarmButtonText(StringResources.ReadResourceString(-156588389));
         } else {
             this.isRecordTaking = false;
-            AlarmStop();
+            StopMotionSound();
             // Stopping recording discards the whole log.
             sleepLog.Clear();
-            SetStatusInString("Start");
+            SetAlarmButtonText("Start");
         }
         UpdateStatus();
     }
@@ -530,7 +530,7 @@ public sealed class MainForm : System.Windows.Forms.Form {
             // Draws from a copy so the painter sees a steady snapshot.
             GraphPainter.Draw(graph, pictureBox.ClientRectangle, sleepLog.SafeClone());
         } finally {
-            if(graph != null) ((IDisposable) (graph)).Dispose();
+            if(graph != null) graph.Dispose();
         }
         return bitmap;
     }
@@ -574,28 +574,28 @@ public sealed class MainForm : System.Windows.Forms.Form {
         //加速度を採る
         Vector3 acceleration = orientationSource.GetAcceleration();
         // Adds 11 to each axis so the sum stays positive for readings near -11..11.
-        float currentBufferSize = (float)acceleration.GetX() + 11f + (float)acceleration.GetY() + 11f;
-        movingAverageToSeeIfOnBody.Add(currentBufferSize);
+        float sample = (float)acceleration.GetX() + 11f + (float)acceleration.GetY() + 11f;
+        movingAverageToSeeIfOnBody.Add(sample);
         //記録をログにする
         SleepLine sleepLine = GetCurrentSleepLine();
         // Z above 3 is taken as the device lying flat on the bed; otherwise motion is ignored.
         bool isOnBody = (acceleration.GetZ() > 3d);
         bool isLargeDifference = System.Math.Abs(movingAverageToSeeIfOnBody.GetAverage() - movingAverageForChange.GetAverage()) > 0.2;
         if(isOnBody && isLargeDifference) {
-            if(isRecordTaking) AlarmStart();
+            if(isRecordTaking) StartMotionSound();
             // Movement adds one tick length, 150 ms, to this minute's score.
             sleepLine.Second += this.ticker.Interval;
-            movingAverageForChange.Add(currentBufferSize);
+            movingAverageForChange.Add(sample);
         } else if(!isOnBody) {
-            if(isRecordTaking) AlarmStop();
+            if(isRecordTaking) StopMotionSound();
         } else {
-            if(isRecordTaking) AlarmStop();
+            if(isRecordTaking) StopMotionSound();
         }
 
         // Caps a minute at 5000, the same level the light-sleep search and alarm test use.
         if(sleepLine.Second > 5000) sleepLine.Second = 5000;
         // The baseline also gets this sample on moving ticks, so it takes two samples then.
-        movingAverageForChange.Add(currentBufferSize);
+        movingAverageForChange.Add(sample);
     }
     private void _powerOffResetter_Tick(object sender, EventArgs e) {
         if(isGraphDisplaied && !this.blinker.Enabled) {
@@ -604,7 +604,7 @@ public sealed class MainForm : System.Windows.Forms.Form {
             // Fallback alarm at the exact set minute if no light-sleep wake came earlier; it fires
             // only while the 5 s ticks land in that minute.
             if(alarmTime.Hour == now.Hour) {
-                if(GetAlarmTime().Minute == now.Minute) {
+                if(alarmTime.Minute == now.Minute) {
                     this.blinker.Enabled = true;
                     blinker_Tick(sender, e);
                 }
@@ -617,17 +617,17 @@ public sealed class MainForm : System.Windows.Forms.Form {
         // Runs every 5 minutes, only with the graph shown, inside the wake window, and only before
         // the alarm has started.
         if(isGraphDisplaied && TimeWindow.IsWithinWindow(GetAlarmTime(), DateTime.Now) && !this.blinker.Enabled) {
-            SleepLog alarmCandidates = sleepLog.SafeClone();
+            SleepLog snapshot = sleepLog.SafeClone();
             // Sleep onset is taken as the first logged minute.
-            this.Asleep = alarmCandidates.GetFirstLine().DateTime;
+            this.Asleep = snapshot.GetFirstLine().DateTime;
             // Looks for a light-sleep minute from 100 to 1 minute before the window starts, with a
             // cap of 5000.
-            SleepLine lightSleepCandidate = alarmCandidates.GetLightSleepCandidate(5000, TimeWindow.GetWindowStart(GetAlarmTime()).AddMinutes(-100), TimeWindow.GetWindowStart(GetAlarmTime()).AddMinutes(-1));
+            SleepLine lightSleepCandidate = snapshot.GetLightSleepCandidate(5000, TimeWindow.GetWindowStart(GetAlarmTime()).AddMinutes(-100), TimeWindow.GetWindowStart(GetAlarmTime()).AddMinutes(-1));
             // Wakes only when the last minute moved at least as much as that candidate, is lighter
             // than average and is under the cap.
-            if(lightSleepCandidate != null && alarmCandidates.GetLastLine().Second >= lightSleepCandidate.Second 
-                 && alarmCandidates.GetLastLine().SleepDepth() > alarmCandidates.GetAverageSleepDepth() 
-                 && alarmCandidates.GetLastLine().Second < 5000
+            if(lightSleepCandidate != null && snapshot.GetLastLine().Second >= lightSleepCandidate.Second 
+                 && snapshot.GetLastLine().SleepDepth() > snapshot.GetAverageSleepDepth() 
+                 && snapshot.GetLastLine().Second < 5000
             ) {
                 this.blinker.Enabled = true;
                 blinker_Tick(sender, e);

@@ -25,7 +25,7 @@ internal abstract class MessageWindowHost : IDisposable
     /// SendMessage blocks the caller until WndProc has run OnMessageReceived on the window's
     /// thread.
     /// </summary>
-    protected void PostWakeMessage()
+    protected void SendWakeMessage()
     {
         Message message = default(Message);
         message.Msg = WakeMessage;

@@ -71,12 +71,11 @@ internal sealed class NativeOrientationSensor : OrientationMonitorBase
 	{
 		Vector3 result = default(Vector3);
 		AccelerationReading reading = this.ReadDataOutput();
-		result.SetX((double)reading.X);
-		result.SetY((double)reading.Y);
-		result.SetZ((double)reading.Z);
+		result.SetX(reading.X);
+		result.SetY(reading.Y);
+		result.SetZ(reading.Z);
 		// This converts raw counts to acceleration. Example: a raw value of 1000 becomes 9.8.
-		double num = 0.0098;
-		return result.Scale(num);
+		return result.Scale(0.0098);
 	}
 
 	private IntPtr handle;

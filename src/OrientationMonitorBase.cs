@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 
-internal abstract partial class OrientationMonitorBase : MessageWindowHost, IDisposable, IOrientationSource
+internal abstract class OrientationMonitorBase : MessageWindowHost, IDisposable, IOrientationSource
 {
 	/// <summary>
 	/// The starting orientation is taken from a live reading, so the sensor must be readable during
@@ -18,31 +18,31 @@ internal abstract partial class OrientationMonitorBase : MessageWindowHost, IDis
 	/// </summary>
 	private void PollOrientation()
 	{
-		DeviceOrientation begin = this.currentOrientation;
-		int tries = 0;
+		DeviceOrientation previous = this.currentOrientation;
+		int agreeing = 0;
 		for (;;)
 		{
 			try
 			{
-				DeviceOrientation last = this.GetAcceleration().GetDominantDirection();
+				DeviceOrientation reading = this.GetAcceleration().GetDominantDirection();
 				// A reading that differs from the previous one restarts the count, so flickering
 				// between directions never commits.
-				if (last != begin)
+				if (reading != previous)
 				{
-					tries = 0;
+					agreeing = 0;
 				}
-				begin = last;
-				if (last != this.currentOrientation)
+				previous = reading;
+				if (reading != this.currentOrientation)
 				{
-					tries++;
+					agreeing++;
 				}
-				if (tries > 2)
+				if (agreeing > 2)
 				{
-					this.currentOrientation = (begin = last);
-					tries = 0;
+					this.currentOrientation = reading;
+					agreeing = 0;
 					// The change is handed to the message window instead of raising the event
 					// here, so handlers run on the window's thread rather than the polling thread.
-					this.PostWakeMessage();
+					this.SendWakeMessage();
 				}
 			}
 			catch (Exception)
@@ -54,7 +54,7 @@ internal abstract partial class OrientationMonitorBase : MessageWindowHost, IDis
 
 	public void AddOrientationChangedHandler(OrientationChangedHandler handler)
 	{
-		this.orientationChanged = (OrientationChangedHandler)Delegate.Combine(this.orientationChanged, handler);
+		this.orientationChanged += handler;
 		// The polling thread starts whenever a handler is added, so StartThread must cope with a
 		// thread that is already running.
 		this.StartThread(new ThreadStart(this.PollOrientation));
@@ -62,7 +62,7 @@ internal abstract partial class OrientationMonitorBase : MessageWindowHost, IDis
 
 	public void RemoveOrientationChangedHandler(OrientationChangedHandler handler)
 	{
-		this.orientationChanged = (OrientationChangedHandler)Delegate.Remove(this.orientationChanged, handler);
+		this.orientationChanged -= handler;
 		// Polling stops only after the last handler has been removed.
 		if (this.orientationChanged == null)
 		{

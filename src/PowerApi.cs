@@ -6,17 +6,17 @@ using System.Runtime.InteropServices;
 /// <summary>
 /// Native methods declarations.
 /// </summary>
-public sealed partial class PowerApi
+public sealed class PowerApi
 {
     /// <summary>
     /// Puts the system in the specified power state.
     /// </summary>
     /// <param name="pwsPowerState">Specifies the power state.</param>
-    /// <param name="fForce">Prevents applications from vetoing a sleep transition.</param>
-    /// <param name="dwReserved">Must be 0.</param>
+    /// <param name="stateFlags">Power-state flags (POWER_STATE_...) naming the state to enter, e.g. 0x10000 (POWER_STATE_ON).</param>
+    /// <param name="options">Options for the transition, e.g. 0x1000 (POWER_FORCE) to force it.</param>
     /// <returns>If the function fails, the return value is 0. To get extended error information, call GetLastError.</returns>
     [DllImport("coredll.dll", SetLastError = true)]
-    public static extern int SetSystemPowerState(string pwsPowerState, int fForce, int dwReserved);
+    public static extern int SetSystemPowerState(string pwsPowerState, int stateFlags, int options);
 
     /// <summary>
     /// Sends a power policy notification to the power manager.

@@ -40,7 +40,7 @@ internal abstract class PowerMonitorBase : MessageWindowHost, ILoadMonitor, IDis
             {
                 currentLevel = newValue;
                 // Listeners are invoked on the message window's thread, not on the polling thread.
-                PostWakeMessage();
+                SendWakeMessage();
             }
 
             Thread.Sleep(1000);

@@ -9,15 +9,12 @@ internal sealed class SensorReader : OrientationMonitorBase
 	/// </summary>
 	public static SensorReader Open()
 	{
-		int code = 1102;
-		int[] inBytes = new int[1];
-		int[] outBytes = new int[1];
-		SensorReader.DeviceIoControl(code, inBytes, outBytes);
+		SensorReader.DeviceIoControl(1102, new int[1], new int[1]);
 		return new SensorReader();
 	}
 
 	/// <summary>
-	/// Each call opens the device, sends one control code and closes the handle again, even if the
+	/// Each call opens the intPtr, sends one control code and closes the handle again, even if the
 	/// call throws.
 	/// </summary>
 	private static void DeviceIoControl(int ioControlCode, int[] inBytes, int[] outBytes)
@@ -46,16 +43,14 @@ internal sealed class SensorReader : OrientationMonitorBase
 	public override Vector3 GetAcceleration()
 	{
 		int[] array = new int[3];
-		int code = 1015;
 		Vector3 result = default(Vector3);
-		SensorReader.DeviceIoControl(code, new int[1], array);
-		// The device axes are remapped: X comes from element 1, Y from element 0, and Z is
+		SensorReader.DeviceIoControl(1015, new int[1], array);
+		// The intPtr axes are remapped: X comes from element 1, Y from element 0, and Z is
 		// negated. The scale is applied afterwards.
 		result.SetX(array[1]);
 		result.SetY(array[0]);
 		result.SetZ(-array[2]);
-		double scale = 0.03311724137931035;
-		return result.Scale(scale);
+		return result.Scale(0.03311724137931035);
 	}
 
 	protected override void ReleaseResources(bool disposing)
@@ -63,8 +58,6 @@ internal sealed class SensorReader : OrientationMonitorBase
 		// The base is released first. If the control call then fails, it throws after that
 		// release.
 		base.ReleaseResources(disposing);
-		int code = 1103;
-		int[] array = new int[1];
-		SensorReader.DeviceIoControl(code, array, new int[1]);
+		SensorReader.DeviceIoControl(1103, new int[1], new int[1]);
 	}
 }

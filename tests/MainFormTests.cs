@@ -125,7 +125,7 @@ public class MainFormTests : IDisposable
 		for (int i = 0; i < 8; i++)
 		{
 			Call("Ticker_Tick");
-			looped |= (bool)Field("isAlarmDisabled");
+			looped |= (bool)Field("isMotionSoundLooping");
 		}
 		int moved = Score;
 		Assert.True(moved > 0);
@@ -136,11 +136,11 @@ public class MainFormTests : IDisposable
 		moved = Score;
 		for (int i = 0; i < 5; i++) Call("Ticker_Tick");
 		Assert.Equal(moved, Score);
-		Assert.False((bool)Field("isAlarmDisabled"));
+		Assert.False((bool)Field("isMotionSoundLooping"));
 		Call("_buttonAlarmStartStop_Click");
 		Assert.Equal("Start", Text("_buttonAlarmStartStop"));
 		Assert.Equal(0, Log.Count);
-		Assert.False((bool)Field("isAlarmDisabled"));
+		Assert.False((bool)Field("isMotionSoundLooping"));
 	}
 
 	[Theory]
@@ -152,7 +152,7 @@ public class MainFormTests : IDisposable
 		Call("_buttonAlarmStartStop_Click");
 		for (int i = 0; i < 6; i++) Call("Ticker_Tick");
 		Assert.Equal(0, Log.GetLastLine().Second);
-		Assert.False((bool)Field("isAlarmDisabled"));
+		Assert.False((bool)Field("isMotionSoundLooping"));
 	}
 
 	/// <summary>
