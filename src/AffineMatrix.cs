@@ -60,18 +60,18 @@ public sealed class AffineMatrix
 	/// The angle is passed through MathUtil's sine and cosine, and this matrix is post-multiplied
 	/// in place.
 	/// </summary>
-	public AffineMatrix SetRotation(int radians)
+	public AffineMatrix Rotate(int radians)
 	{
-		int num = MathUtil.Sin(radians);
-		int num2 = MathUtil.Cos(radians);
-		return this.Multiply(new AffineMatrix(num2, num2, num, -num, 0, 0));
+		int sin = MathUtil.Sin(radians);
+		int cos = MathUtil.Cos(radians);
+		return this.Multiply(new AffineMatrix(cos, cos, sin, -sin, 0, 0));
 	}
 
 	/// <summary>
-	/// Post-multiplies a shear, not a translation: x goes into M21 and y into M22. SkewWith builds
-	/// its skew with it; Translate moves the offsets.
+	/// Post-multiplies a shear: x goes into M21 and y into M22; the offsets are not touched.
+	/// SkewWith builds its skew with it.
 	/// </summary>
-	public AffineMatrix SetTranslation(int x, int y)
+	public AffineMatrix Shear(int x, int y)
 	{
 		return this.Multiply(new AffineMatrix(65536, 65536, x, y, 0, 0));
 	}
@@ -108,26 +108,25 @@ public sealed class AffineMatrix
 	{
 		// The determinant is the product of the diagonal terms minus the product of the shear
 		// terms, all in fixed point.
-		int result = MathUtil.Multiply(this.M11, this.M12) - MathUtil.Multiply(this.M21, this.M22);
-		return result;
+		return MathUtil.Multiply(this.M11, this.M12) - MathUtil.Multiply(this.M21, this.M22);
 	}
 
 	public AffineMatrix Invert()
 	{
-		int num = this.GetDeterminant();
+		int determinant = this.GetDeterminant();
 		// A singular matrix becomes the identity instead of throwing.
-		if (num == 0)
+		if (determinant == 0)
 		{
 			this.SetIdentity();
 		}
 		else
 		{
-			int v00_ = MathUtil.Divide(this.M12, num);
-			int v11_ = MathUtil.Divide(this.M11, num);
-			int v01_ = -MathUtil.Divide(this.M21, num);
-			int v10_ = -MathUtil.Divide(this.M22, num);
-			int offsetx_ = MathUtil.Divide(MathUtil.Multiply(this.OffsetY, this.M22) - MathUtil.Multiply(this.OffsetX, this.M12), num);
-			int offsety_ = -MathUtil.Divide(MathUtil.Multiply(this.OffsetY, this.M11) - MathUtil.Multiply(this.OffsetX, this.M21), num);
+			int v00_ = MathUtil.Divide(this.M12, determinant);
+			int v11_ = MathUtil.Divide(this.M11, determinant);
+			int v01_ = -MathUtil.Divide(this.M21, determinant);
+			int v10_ = -MathUtil.Divide(this.M22, determinant);
+			int offsetx_ = MathUtil.Divide(MathUtil.Multiply(this.OffsetY, this.M22) - MathUtil.Multiply(this.OffsetX, this.M12), determinant);
+			int offsety_ = -MathUtil.Divide(MathUtil.Multiply(this.OffsetY, this.M11) - MathUtil.Multiply(this.OffsetX, this.M21), determinant);
 			this.SetValues(v00_, v11_, v01_, v10_, offsetx_, offsety_);
 		}
 		return this;

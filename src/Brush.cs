@@ -3,25 +3,25 @@
 /// row; IsSolid tells that every pixel has one colour, so the rasterizer reads it only once. A
 /// brush is its own render target.
 /// GetTransform and SetTransform hold the brush's transform from its own space onto the device;
-/// Transform composes a further matrix after it. A subclass sets ep, its own map into pattern
-/// space, and reads er, the map from device pixels (16.16) into pattern space: the inverse of
-/// the transform followed by ep.
+/// Transform composes a further matrix after it. A subclass sets patternMap, its own map into pattern
+/// space, and reads DeviceToPatternMap, the map from device pixels (16.16) into pattern space: the inverse of
+/// the transform followed by patternMap.
 /// </summary>
 public abstract class Brush : IRenderTarget
 {
-    protected AffineMatrix ep;
+    protected AffineMatrix patternMap;
     private AffineMatrix transform;
 
-    protected AffineMatrix er
+    protected AffineMatrix DeviceToPatternMap
     {
         get
         {
             if (this.transform == null)
             {
-                return this.ep;
+                return this.patternMap;
             }
             AffineMatrix map = new AffineMatrix(this.transform).Invert();
-            return (this.ep == null) ? map : map.Multiply(this.ep);
+            return (this.patternMap == null) ? map : map.Multiply(this.patternMap);
         }
     }
 

@@ -12,7 +12,7 @@ public sealed class DrawingSurface
 	/// </summary>
 	private DisplayController _surface;
 	/// <summary>
-	/// Null until a transform method first creates it. Null is passed to ClipRegion as "no
+	/// Null until a transform method first creates it. Null is passed to Transform as "no
 	/// transform".
 	/// </summary>
 	private TransformMatrix _matrix;
@@ -81,7 +81,7 @@ public sealed class DrawingSurface
 	{
 		lock(this)
 		{
-			_surface.PrintPage(color.ToArgb());
+			_surface.Clear(color.ToArgb());
 		}
 	}
 
@@ -144,17 +144,17 @@ public sealed class DrawingSurface
 	public System.Drawing.Size MeasureText(string text, FontHandle font)
 	{
 		System.IntPtr hDC = GdiDispatch.GetDc(GdiDispatch.GetActiveWindow());
-		System.IntPtr hDCTexture = GdiDispatch.CreateCompatibleDc(System.IntPtr.Zero);
+		System.IntPtr memDC = GdiDispatch.CreateCompatibleDc(System.IntPtr.Zero);
 
 		NativeRect rect = default(NativeRect);
 
-		System.IntPtr oldfont = GdiDispatch.SelectObject(hDCTexture, font.Handle);
+		System.IntPtr oldFont = GdiDispatch.SelectObject(memDC, font.Handle);
 
-		GdiDispatch.DrawText(hDCTexture, text, ref rect, ModeFlags.CalcRect);
+		GdiDispatch.DrawText(memDC, text, ref rect, ModeFlags.CalcRect);
 
-		GdiDispatch.SelectObject(hDCTexture, oldfont);
+		GdiDispatch.SelectObject(memDC, oldFont);
 
-		GdiDispatch.DeleteDc(hDCTexture);
+		GdiDispatch.DeleteDc(memDC);
 		GdiDispatch.ReleaseDc(hDC);
 
 		return new System.Drawing.Size((rect.right - rect.left), (rect.bottom - rect.top));
@@ -165,9 +165,9 @@ public sealed class DrawingSurface
 		DrawImageRect(bitmap, new System.Drawing.Rectangle(pt.X, pt.Y, bitmap.Width(), bitmap.Height()));
 	}
 
-	public void DrawImageWithEffect(DibBitmap bitmap, System.Drawing.Point pt, ColorKeyRange colorizer)
+	public void DrawImageWithEffect(DibBitmap bitmap, System.Drawing.Point pt, ColorKeyRange colorKey)
 	{
-		DrawImageRectWithEffect(bitmap, new System.Drawing.Rectangle(pt.X, pt.Y, bitmap.Width(), bitmap.Height()), colorizer);
+		DrawImageRectWithEffect(bitmap, new System.Drawing.Rectangle(pt.X, pt.Y, bitmap.Width(), bitmap.Height()), colorKey);
 	}
     
 	public void DrawImageRect(DibBitmap bitmap, System.Drawing.Rectangle rect)
@@ -176,13 +176,13 @@ public sealed class DrawingSurface
 	}
 
 	/// <summary>
-	/// colorizer may be null; DrawImageRect passes null for a plain copy.
+	/// colorKey may be null; DrawImageRect passes null for a plain copy.
 	/// </summary>
-	public void DrawImageRectWithEffect(DibBitmap bitmap, System.Drawing.Rectangle rect, ColorKeyRange colorizer)
+	public void DrawImageRectWithEffect(DibBitmap bitmap, System.Drawing.Rectangle rect, ColorKeyRange colorKey)
 	{
-		ImageStamp copier = new ImageStamp(bitmap, rect);
-		copier.ColorKey = colorizer;
-		FillShapeRect(copier, rect);
+		ImageStamp stamp = new ImageStamp(bitmap, rect);
+		stamp.ColorKey = colorKey;
+		FillShapeRect(stamp, rect);
 	}
 	
 	public void DrawArc(StrokeStyle pen, System.Drawing.Rectangle pos, float arcStartAngle, float sweepAngle)
@@ -203,14 +203,14 @@ public sealed class DrawingSurface
 	/// <summary>
 	/// The direction comes from the sign of the requested sweep before normalising. After both ends
 	/// are normalised, the sweep is wrapped by 360 so it keeps that sign. For example, a positive
-	/// request whose normalised ends differ by -340 becomes a sweep of 20. FillArcFloats and
-	/// DrawShapeArcFloats repeat this logic and must be kept in step.
+	/// request whose normalised ends differ by -340 becomes a sweep of 20. DrawPieFloats and
+	/// FillShapePieFloats repeat this logic and must be kept in step.
 	/// </summary>
 	public void DrawArcFloats(StrokeStyle pen, float x, float y, float width, float height, float arcStartAngle, float sweepAngle)
 	{
 		lock(this)
 		{
-			_surface.Target(StrokeStyle.Unwrap(pen));
+			_surface.Stroke(StrokeStyle.Unwrap(pen));
 			
 			bool clockWise = sweepAngle >= 0;
 			float arcEndAngle = arcStartAngle + sweepAngle;	
@@ -226,7 +226,7 @@ public sealed class DrawingSurface
 				sweepAngle -= 360;
 			}
 			
-			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
+			_surface.Transform(_matrix == null ? null : _matrix.matrix);
 			
 			// The ellipse is passed as two corners, (x, y) and (x + width, y + height), not as a
 			// position and size.
@@ -243,13 +243,13 @@ public sealed class DrawingSurface
 	{
 		lock(this)
 		{
-			_surface.Target(StrokeStyle.Unwrap(pen));
+			_surface.Stroke(StrokeStyle.Unwrap(pen));
 
 			PathGeometry p = new PathGeometry();
 			p.MoveTo(new IntPoint(Fixed16.FloatToFixed(x0), Fixed16.FloatToFixed(y0)));
 			p.BezierTo(new IntPoint(Fixed16.FloatToFixed(x1), Fixed16.FloatToFixed(y1)), new IntPoint(Fixed16.FloatToFixed(x2), Fixed16.FloatToFixed(y2)), new IntPoint(Fixed16.FloatToFixed(x3), Fixed16.FloatToFixed(y3)));
-			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
-			_surface.Start(p);
+			_surface.Transform(_matrix == null ? null : _matrix.matrix);
+			_surface.DrawPath(p);
 		}
 	}
     
@@ -266,7 +266,7 @@ public sealed class DrawingSurface
 			// With fewer than 4 points it returns before the pen is selected, so nothing is drawn.
 			if(pointCount < 4) return;
 
-			_surface.Target(StrokeStyle.Unwrap(pen));
+			_surface.Stroke(StrokeStyle.Unwrap(pen));
 			
 			PathGeometry p = new PathGeometry();
 			p.MoveTo(new IntPoint(Fixed16.IntToFixed(points[0].X), Fixed16.IntToFixed(points[0].Y)));
@@ -277,42 +277,42 @@ public sealed class DrawingSurface
 				System.Drawing.Point point2 = points[i + 2];
 				p.BezierTo(new IntPoint(Fixed16.IntToFixed(point.X), Fixed16.IntToFixed(point.Y)), new IntPoint(Fixed16.IntToFixed(point1.X), Fixed16.IntToFixed(point1.Y)), new IntPoint(Fixed16.IntToFixed(point2.X), Fixed16.IntToFixed(point2.Y)));
 			}
-			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
-			_surface.Start(p);
+			_surface.Transform(_matrix == null ? null : _matrix.matrix);
+			_surface.DrawPath(p);
 		}
 	}
 
-	public void FillPolygon(StrokeStyle pen, System.Drawing.Point[] points)
+	public void DrawClosedCurve(StrokeStyle pen, System.Drawing.Point[] points)
 	{
 		lock(this)
 		{
-			_surface.Target(StrokeStyle.Unwrap(pen));
+			_surface.Stroke(StrokeStyle.Unwrap(pen));
 
-			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
+			_surface.Transform(_matrix == null ? null : _matrix.matrix);
 
 			_surface.DrawClosedCurve(Converter.ToFixedPoints(points), 0, points.Length - 1, 45875);
 		}
 	}
 
-	public void DrawPolyline(StrokeStyle pen, System.Drawing.Point[] points)
+	public void DrawCurve(StrokeStyle pen, System.Drawing.Point[] points)
 	{
 		// Passes a tension of 1.
-		DrawPolylineWidth(pen, points, 1f);
+		DrawCurveTension(pen, points, 1f);
 	}
 
-	public void DrawPolylineWidth(StrokeStyle pen, System.Drawing.Point[] points, float tension)
+	public void DrawCurveTension(StrokeStyle pen, System.Drawing.Point[] points, float tension)
 	{
 		// Draws the whole array: offset 0 and the point count as the segment count.
-		DrawPolylineRange(pen, points, 0, points.Length, tension);
+		DrawCurveRange(pen, points, 0, points.Length, tension);
 	}
 	
-	public void DrawPolylineRange(StrokeStyle pen, System.Drawing.Point[] points, int offset, int numberOfSegments, float tension)
+	public void DrawCurveRange(StrokeStyle pen, System.Drawing.Point[] points, int offset, int numberOfSegments, float tension)
 	{
 		lock(this)
 		{
-			_surface.Target(StrokeStyle.Unwrap(pen));
+			_surface.Stroke(StrokeStyle.Unwrap(pen));
 			
-			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
+			_surface.Transform(_matrix == null ? null : _matrix.matrix);
 
 			_surface.DrawCurve(Converter.ToFixedPoints(points), offset, numberOfSegments, Fixed16.FloatToFixed(tension));
 		}
@@ -337,9 +337,9 @@ public sealed class DrawingSurface
 	{
 		lock(this)
 		{
-			_surface.Target(StrokeStyle.Unwrap(pen));
+			_surface.Stroke(StrokeStyle.Unwrap(pen));
 
-			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
+			_surface.Transform(_matrix == null ? null : _matrix.matrix);
 
 			_surface.DrawRectangle(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y), Fixed16.FloatToFixed(x + width), Fixed16.FloatToFixed(y + height));
 		}
@@ -359,29 +359,29 @@ public sealed class DrawingSurface
 	{
 		lock(this)
 		{
-			_surface.Target(StrokeStyle.Unwrap(pen));
+			_surface.Stroke(StrokeStyle.Unwrap(pen));
 
-			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
+			_surface.Transform(_matrix == null ? null : _matrix.matrix);
 
 			_surface.DrawLine(Fixed16.FloatToFixed(x0), Fixed16.FloatToFixed(y0), Fixed16.FloatToFixed(x1), Fixed16.FloatToFixed(y1));
 		}
 	}
 
-	public void FillArc(StrokeStyle pen, System.Drawing.Rectangle pos, float arcStartAngle, float sweepAngle)
+	public void DrawPie(StrokeStyle pen, System.Drawing.Rectangle pos, float arcStartAngle, float sweepAngle)
 	{
-		FillArcFloats(pen, pos.X, pos.Y, pos.Width, pos.Height, arcStartAngle, sweepAngle);
+		DrawPieFloats(pen, pos.X, pos.Y, pos.Width, pos.Height, arcStartAngle, sweepAngle);
 	}
 	
-	public void FillArcF(StrokeStyle pen, System.Drawing.RectangleF pos, float arcStartAngle, float sweepAngle)
+	public void DrawPieF(StrokeStyle pen, System.Drawing.RectangleF pos, float arcStartAngle, float sweepAngle)
 	{
-		FillArcFloats(pen, pos.X, pos.Y, pos.Width, pos.Height, arcStartAngle, sweepAngle);
+		DrawPieFloats(pen, pos.X, pos.Y, pos.Width, pos.Height, arcStartAngle, sweepAngle);
 	}
 
-	public void FillArcFloats(StrokeStyle pen, float x, float y, float width, float height, float arcStartAngle, float sweepAngle)
+	public void DrawPieFloats(StrokeStyle pen, float x, float y, float width, float height, float arcStartAngle, float sweepAngle)
 	{
 		lock(this)
 		{
-			_surface.Target(StrokeStyle.Unwrap(pen));
+			_surface.Stroke(StrokeStyle.Unwrap(pen));
 		
 			bool clockWise = sweepAngle >= 0;
 			float arcEndAngle = arcStartAngle + sweepAngle;
@@ -397,94 +397,94 @@ public sealed class DrawingSurface
 				sweepAngle -= 360;
 			}
 
-			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
+			_surface.Transform(_matrix == null ? null : _matrix.matrix);
 
 			_surface.DrawPie(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y), Fixed16.FloatToFixed(x + width), Fixed16.FloatToFixed(y + height), MathUtil.ToAngle(Fixed16.FloatToFixed(arcStartAngle)), MathUtil.ToAngle(Fixed16.FloatToFixed(sweepAngle)));
 		}
 	}
 
-	public void FillArcInts(StrokeStyle pen, int x, int y, int width, int height, int arcStartAngle, int sweepAngle)
+	public void DrawPieInts(StrokeStyle pen, int x, int y, int width, int height, int arcStartAngle, int sweepAngle)
 	{
-		FillArcFloats(pen, (float)x, (float)y, (float)width, (float)height, (float)arcStartAngle, (float)sweepAngle);
+		DrawPieFloats(pen, (float)x, (float)y, (float)width, (float)height, (float)arcStartAngle, (float)sweepAngle);
 	}
 
-	public void FillBezier(StrokeStyle pen, System.Drawing.Point[] points)
+	public void DrawPolygon(StrokeStyle pen, System.Drawing.Point[] points)
 	{
 		lock(this)
 		{
-			_surface.Target(StrokeStyle.Unwrap(pen));
+			_surface.Stroke(StrokeStyle.Unwrap(pen));
 
-			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
+			_surface.Transform(_matrix == null ? null : _matrix.matrix);
 
 			_surface.DrawPolygon(Converter.ToFixedPoints(points));
 		}
 	}
 
-	public void FillPolyline(StrokeStyle pen, System.Drawing.Point[] points)
+	public void DrawLines(StrokeStyle pen, System.Drawing.Point[] points)
 	{
 		lock(this)
 		{
-			_surface.Target(StrokeStyle.Unwrap(pen));
+			_surface.Stroke(StrokeStyle.Unwrap(pen));
 
-			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
+			_surface.Transform(_matrix == null ? null : _matrix.matrix);
 
 			_surface.DrawPolyline(Converter.ToFixedPoints(points));
 		}
 	}
 
-	public void FillRectF(StrokeStyle pen, System.Drawing.RectangleF rect)
+	public void DrawEllipseF(StrokeStyle pen, System.Drawing.RectangleF rect)
 	{
-		FillRectFloats(pen, rect.Left, rect.Top, rect.Width, rect.Height);
+		DrawEllipseFloats(pen, rect.Left, rect.Top, rect.Width, rect.Height);
 	}
 
-	public void FillRect(StrokeStyle pen, System.Drawing.Rectangle rect)
+	public void DrawEllipse(StrokeStyle pen, System.Drawing.Rectangle rect)
 	{
-		FillRectInts(pen, rect.Left, rect.Top, rect.Width, rect.Height);
+		DrawEllipseInts(pen, rect.Left, rect.Top, rect.Width, rect.Height);
 	}
 	
-	public void FillRectFloats(StrokeStyle pen, float x, float y, float width, float height)
+	public void DrawEllipseFloats(StrokeStyle pen, float x, float y, float width, float height)
 	{
 		lock(this)
 		{
-			_surface.Target(StrokeStyle.Unwrap(pen));
+			_surface.Stroke(StrokeStyle.Unwrap(pen));
 
-			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
+			_surface.Transform(_matrix == null ? null : _matrix.matrix);
 
 			_surface.DrawEllipse(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y), Fixed16.FloatToFixed(x + width), Fixed16.FloatToFixed(y + height));
 		}
 	}
 
-	public void FillRectFStroke(StrokeStyle pen, System.Drawing.RectangleF rect, float radiusX, float radiusY)
+	public void DrawRoundedRectF(StrokeStyle pen, System.Drawing.RectangleF rect, float radiusX, float radiusY)
 	{
-		FillRoundedRect(pen, rect.Left, rect.Top, rect.Width, rect.Height, radiusX, radiusY);
+		DrawRoundedRect(pen, rect.Left, rect.Top, rect.Width, rect.Height, radiusX, radiusY);
 	}
 
-	public void FillRoundedRect(StrokeStyle pen, float x, float y, float width, float height, float radiusX, float radiusY)
+	public void DrawRoundedRect(StrokeStyle pen, float x, float y, float width, float height, float radiusX, float radiusY)
 	{
 		lock(this)
 		{
-			_surface.Target(StrokeStyle.Unwrap(pen));
+			_surface.Stroke(StrokeStyle.Unwrap(pen));
 
-			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
+			_surface.Transform(_matrix == null ? null : _matrix.matrix);
 
 			_surface.DrawRoundedRectangle(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y), Fixed16.FloatToFixed(x + width), Fixed16.FloatToFixed(y + height), Fixed16.FloatToFixed(radiusX), Fixed16.FloatToFixed(radiusY));
 		}
 	}
 
-	public void FillRectInts(StrokeStyle pen, int x, int y, int width, int height)
+	public void DrawEllipseInts(StrokeStyle pen, int x, int y, int width, int height)
 	{
-		FillRectFloats(pen, (float)x, (float)y, (float)width, (float)height);
+		DrawEllipseFloats(pen, (float)x, (float)y, (float)width, (float)height);
 	}
 
 	public void DrawPath(StrokeStyle pen, PathData path)
 	{
 		lock(this)
 		{
-			_surface.Target(StrokeStyle.Unwrap(pen));
+			_surface.Stroke(StrokeStyle.Unwrap(pen));
 			
-			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
+			_surface.Transform(_matrix == null ? null : _matrix.matrix);
 			
-			_surface.Start(path.Geometry);
+			_surface.DrawPath(path.Geometry);
 		}
 	}
 
@@ -496,56 +496,56 @@ public sealed class DrawingSurface
 	{
 	}
 
-	public void DrawShapePolygon(IRenderTarget brush, System.Drawing.Point[] points)
+	public void FillShapeClosedCurve(IRenderTarget brush, System.Drawing.Point[] points)
 	{
 		lock(this)
 		{
 			_surface.PixelSource(brush.GetBrush());
 
-			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
+			_surface.Transform(_matrix == null ? null : _matrix.matrix);
 
 			_surface.FillClosedCurve(Converter.ToFixedPoints(points), 0, points.Length - 1, 65536);
 		}
 	}
     
-	public void DrawShapeRect(IRenderTarget brush, System.Drawing.Rectangle rect)
+	public void FillShapeEllipse(IRenderTarget brush, System.Drawing.Rectangle rect)
 	{
-		DrawShapeInts(brush, rect.X, rect.Y, rect.Width, rect.Height);
+		FillShapeEllipseInts(brush, rect.X, rect.Y, rect.Width, rect.Height);
 	}
 
-	public void DrawShapeRectF(IRenderTarget brush, System.Drawing.RectangleF rect)
+	public void FillShapeEllipseF(IRenderTarget brush, System.Drawing.RectangleF rect)
 	{
-		DrawShapeFloats(brush, rect.X, rect.Y, rect.Width, rect.Height);
+		FillShapeEllipseFloats(brush, rect.X, rect.Y, rect.Width, rect.Height);
 	}
 	
-	public void DrawShapeFloats(IRenderTarget brush, float x, float y, float width, float height)
+	public void FillShapeEllipseFloats(IRenderTarget brush, float x, float y, float width, float height)
 	{
 		lock(this)
 		{
 			_surface.PixelSource(brush.GetBrush());
 
-			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
+			_surface.Transform(_matrix == null ? null : _matrix.matrix);
 
 			_surface.FillEllipse(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y), Fixed16.FloatToFixed(x + width), Fixed16.FloatToFixed(y + height));
 		}
 	}
 
-	public void DrawShapeInts(IRenderTarget brush, int x, int y, int width, int height)
+	public void FillShapeEllipseInts(IRenderTarget brush, int x, int y, int width, int height)
 	{
-		DrawShapeFloats(brush, (float)x, (float)y, (float)width, (float)height);
+		FillShapeEllipseFloats(brush, (float)x, (float)y, (float)width, (float)height);
 	}
 	
-	public void DrawShapeRectStroke(IRenderTarget brush, System.Drawing.Rectangle pos, float arcStartAngle, float sweepAngle)
+	public void FillShapePie(IRenderTarget brush, System.Drawing.Rectangle pos, float arcStartAngle, float sweepAngle)
 	{
-		DrawShapeArcFloats(brush, pos.X, pos.Y, pos.Width, pos.Height, arcStartAngle, sweepAngle);
+		FillShapePieFloats(brush, pos.X, pos.Y, pos.Width, pos.Height, arcStartAngle, sweepAngle);
 	}
 
-	public void DrawShapeArcInts(IRenderTarget brush, int x, int y, int width, int height, int arcStartAngle, int sweepAngle)
+	public void FillShapePieInts(IRenderTarget brush, int x, int y, int width, int height, int arcStartAngle, int sweepAngle)
 	{
-		DrawShapeArcFloats(brush, (float)x, (float)y, (float)width, (float)height, (float)arcStartAngle, (float)sweepAngle);
+		FillShapePieFloats(brush, (float)x, (float)y, (float)width, (float)height, (float)arcStartAngle, (float)sweepAngle);
 	}
 
-	public void DrawShapeArcFloats(IRenderTarget brush, float x, float y, float width, float height, float arcStartAngle, float sweepAngle)
+	public void FillShapePieFloats(IRenderTarget brush, float x, float y, float width, float height, float arcStartAngle, float sweepAngle)
 	{
 		lock(this)
 		{
@@ -565,7 +565,7 @@ public sealed class DrawingSurface
 				sweepAngle -= 360;
 			}
 
-			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
+			_surface.Transform(_matrix == null ? null : _matrix.matrix);
 
 			_surface.FillPie(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y), Fixed16.FloatToFixed(x + width), Fixed16.FloatToFixed(y + height), MathUtil.ToAngle(Fixed16.FloatToFixed(arcStartAngle)), MathUtil.ToAngle(Fixed16.FloatToFixed(sweepAngle)));
 		}
@@ -577,24 +577,24 @@ public sealed class DrawingSurface
 		{
 			_surface.PixelSource(brush.GetBrush());
 
-			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
+			_surface.Transform(_matrix == null ? null : _matrix.matrix);
 
 			_surface.FillPolygon(Converter.ToFixedPoints(points));
 		}
 	}
 
-	public void DrawShapeRectFStroke(IRenderTarget brush, System.Drawing.RectangleF rect, float radiusX, float radiusY)
+	public void FillShapeRoundedRectF(IRenderTarget brush, System.Drawing.RectangleF rect, float radiusX, float radiusY)
 	{
-		FillShapeArcFloats(brush, rect.Left, rect.Top, rect.Width, rect.Height, radiusX, radiusY);
+		FillShapeRoundedRect(brush, rect.Left, rect.Top, rect.Width, rect.Height, radiusX, radiusY);
 	}
 
-	public void FillShapeArcFloats(IRenderTarget brush, float x, float y, float width, float height, float radiusX, float radiusY)
+	public void FillShapeRoundedRect(IRenderTarget brush, float x, float y, float width, float height, float radiusX, float radiusY)
 	{
 		lock(this)
 		{
 			_surface.PixelSource(brush.GetBrush());
 
-			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
+			_surface.Transform(_matrix == null ? null : _matrix.matrix);
 
 			_surface.FillRoundedRectangle(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y), Fixed16.FloatToFixed(x + width), Fixed16.FloatToFixed(y + height), Fixed16.FloatToFixed(radiusX), Fixed16.FloatToFixed(radiusY));
 		}
@@ -621,21 +621,21 @@ public sealed class DrawingSurface
 		{
 			_surface.PixelSource(brush.GetBrush());
 
-			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
+			_surface.Transform(_matrix == null ? null : _matrix.matrix);
 
 			_surface.FillRectangle(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y), Fixed16.FloatToFixed(x + width), Fixed16.FloatToFixed(y + height));
 		}
 	}
 
-	public void DrawShapePath(IRenderTarget brush, PathData path)
+	public void FillShapePath(IRenderTarget brush, PathData path)
 	{
 		lock(this)
 		{
 			_surface.PixelSource(brush.GetBrush());
 
-			_surface.ClipRegion(_matrix == null ? null : _matrix.matrix);
+			_surface.Transform(_matrix == null ? null : _matrix.matrix);
 			
-			_surface.StartAsync(path.Geometry);
+			_surface.FillPath(path.Geometry);
 		}
 	}
 
@@ -670,12 +670,12 @@ public sealed class DrawingSurface
 	/// Composes with the current matrix instead of replacing it. Call ResetTransform first, or use
 	/// AssignTransform, to set an absolute transform.
 	/// </summary>
-	public void SetTransform(TransformMatrix matrix)
+	public void MultiplyTransform(TransformMatrix matrix)
 	{
-		SetTransformWithFlags(matrix, BlendFlags.Prepend);
+		MultiplyTransformWithOrder(matrix, System.Drawing.Drawing2D.MatrixOrder.Prepend);
 	}
 
-	public void SetTransformWithFlags(TransformMatrix matrix, BlendFlags order)
+	public void MultiplyTransformWithOrder(TransformMatrix matrix, System.Drawing.Drawing2D.MatrixOrder order)
 	{
 		// The matrix is created on first use, so the transform methods work even before any
 		// transform was set.

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 
 public class GradientFill : IRenderTarget
 {
@@ -11,7 +12,7 @@ public class GradientFill : IRenderTarget
 
 	private GradientRamp nativeBrush;
 
-	private FillStyle fillStyle;
+	private WrapMode fillStyle;
 
 	private ColorStops colorBlend;
 
@@ -19,7 +20,7 @@ public class GradientFill : IRenderTarget
 
 	private TransformMatrix transform;
 
-	private Border border;
+	private Blend border;
 
 	public GradientFill(Point point1, Point point2, Color color1, Color color2) : this(new FloatPoint(point1.X, point1.Y), new FloatPoint(point2.X, point2.Y), color1, color2)
 	{
@@ -32,7 +33,7 @@ public class GradientFill : IRenderTarget
 		// above it -90, and two equal points give 0.
 		float width = System.Math.Abs(point2.X() - point1.X());
 		float height = System.Math.Abs(point2.Y() - point1.Y());
-		this.SetGradient(new RectangleF(System.Math.Min(point1.X(), point2.X()), System.Math.Min(point1.Y(), point2.Y()), width, height), color1, color2, (float)(180.0 * System.Math.Atan2((double)(point2.Y() - point1.Y()), (double)(point2.X() - point1.X())) / System.Math.PI));
+		this.SetGradient(new RectangleF(System.Math.Min(point1.X(), point2.X()), System.Math.Min(point1.Y(), point2.Y()), width, height), color1, color2, (float)(180.0 * System.Math.Atan2(point2.Y() - point1.Y(), point2.X() - point1.X()) / System.Math.PI));
 	}
 
 	public GradientFill(Rectangle rect, Color color1, Color color2) : this(rect, color1, color2, 0f)
@@ -41,7 +42,7 @@ public class GradientFill : IRenderTarget
 
 	public GradientFill(Rectangle rect, Color color1, Color color2, float angle)
 	{
-		this.SetGradient(new RectangleF((float)rect.X, (float)rect.Y, (float)rect.Width, (float)rect.Height), color1, color2, angle);
+		this.SetGradient(new RectangleF(rect.X, rect.Y, rect.Width, rect.Height), color1, color2, angle);
 	}
 
 	public GradientFill(RectangleF rect, Color color1, Color color2) : this(rect, color1, color2, 0f)
@@ -54,10 +55,10 @@ public class GradientFill : IRenderTarget
 	}
 
 	/// <summary>
-	/// Number of segments handed to GradientRamp; this class always asks for one, and subclasses
-	/// may override it.
+	/// Gradient type handed to GradientRamp: 1 is linear, anything else radial. This class always
+	/// asks for linear, and subclasses may override it.
 	/// </summary>
-	protected virtual int GetSegmentCount()
+	protected virtual int GetGradientType()
 	{
 		return 1;
 	}
@@ -73,7 +74,7 @@ public class GradientFill : IRenderTarget
 			RectangleValues bounds = Converter.ToRectangleValues(this.rectangle);
 			// The angle goes through 16.16 fixed point before conversion, so 45f becomes 45 *
 			// 65536 = 2949120.
-			this.nativeBrush = new GradientRamp(bounds.GetX(), bounds.GetY(), bounds.GetX() + bounds.GetWidth(), bounds.GetY() + bounds.GetHeight(), MathUtil.ToAngle(Fixed16.FloatToFixed(this.angle)), this.GetSegmentCount());
+			this.nativeBrush = new GradientRamp(bounds.GetX(), bounds.GetY(), bounds.GetX() + bounds.GetWidth(), bounds.GetY() + bounds.GetHeight(), MathUtil.ToAngle(Fixed16.FloatToFixed(this.angle)), this.GetGradientType());
 			float[] positions = this.GetBlend().GetOffsets();
 			Color[] stopColors = this.GetBlend().GetColors();
 			// Offsets and colours are read by the same index, so the blend must hold at least as
@@ -99,7 +100,7 @@ public class GradientFill : IRenderTarget
 	/// Resets the blend to two stops, the first colour at offset 0 and the second at 1, and drops
 	/// the cached native brush.
 	/// </summary>
-	public void SetGradient(RectangleF rect, Color value, Color value3, float value4)
+	public void SetGradient(RectangleF rect, Color color1, Color color2, float angle)
 	{
 		this.rectangle = rect;
 		ColorStops offsetStops = this.GetBlend();
@@ -109,19 +110,19 @@ public class GradientFill : IRenderTarget
 		offsetStops.SetOffsets(offsets);
 		ColorStops colorStops = this.GetBlend();
 		Color[] stopColors = new Color[2];
-		stopColors[0] = value;
-		stopColors[1] = value3;
+		stopColors[0] = color1;
+		stopColors[1] = color2;
 		colorStops.SetColors(stopColors);
-		this.angle = value4;
+		this.angle = angle;
 		this.nativeBrush = null;
 	}
 
-	public FillStyle GetStyle()
+	public WrapMode GetStyle()
 	{
 		return this.fillStyle;
 	}
 
-	public void SetStyle(FillStyle style)
+	public void SetStyle(WrapMode style)
 	{
 		this.fillStyle = style;
 	}
@@ -178,26 +179,26 @@ public class GradientFill : IRenderTarget
 		this.transform = value;
 	}
 
-	public Border GetBorder()
+	public Blend GetBorder()
 	{
 		return this.border;
 	}
 
-	public void SetBorder(Border value)
+	public void SetBorder(Blend value)
 	{
 		this.border = value;
 	}
 
 	public void ApplyMatrix(TransformMatrix value)
 	{
-		this.ApplyMatrixWith(value, BlendFlags.Prepend);
+		this.ApplyMatrixWith(value, MatrixOrder.Prepend);
 	}
 
 	/// <summary>
 	/// A null matrix is treated as identity, so multiplying leaves the transform as it was apart
 	/// from creating it.
 	/// </summary>
-	public void ApplyMatrixWith(TransformMatrix value, BlendFlags order)
+	public void ApplyMatrixWith(TransformMatrix value, MatrixOrder order)
 	{
 		if (value == null)
 		{
@@ -223,36 +224,36 @@ public class GradientFill : IRenderTarget
 		this.transform.Reset();
 	}
 
-	public void Rotate(float value1)
+	public void Rotate(float angle)
 	{
 		if (this.transform == null)
 		{
 			this.transform = new TransformMatrix();
 		}
-		this.transform.RotateWith(value1, BlendFlags.Prepend);
+		this.transform.RotateWith(angle, MatrixOrder.Prepend);
 	}
 
-	public void RotateWith(float value1, BlendFlags order)
+	public void RotateWith(float angle, MatrixOrder order)
 	{
 		if (this.transform == null)
 		{
 			this.transform = new TransformMatrix();
 		}
-		this.transform.RotateWith(value1, order);
+		this.transform.RotateWith(angle, order);
 	}
 
-	public void Scale(float value1, float value2)
+	public void Scale(float x, float y)
 	{
-		this.ScaleWith(value1, value2, BlendFlags.Prepend);
+		this.ScaleWith(x, y, MatrixOrder.Prepend);
 	}
 
-	public void ScaleWith(float value1, float value2, BlendFlags order)
+	public void ScaleWith(float x, float y, MatrixOrder order)
 	{
 		if (this.transform == null)
 		{
 			this.transform = new TransformMatrix();
 		}
-		this.transform.ScaleWith(value1, value2, order);
+		this.transform.ScaleWith(x, y, order);
 	}
 
 	public void TranslateX(float value1)
@@ -273,17 +274,17 @@ public class GradientFill : IRenderTarget
 	{
 	}
 
-	public void TranslateBy(float value1, float value2)
+	public void TranslateBy(float x, float y)
 	{
-		this.TranslateWith(value1, value2, BlendFlags.Prepend);
+		this.TranslateWith(x, y, MatrixOrder.Prepend);
 	}
 
-	public void TranslateWith(float value1, float value2, BlendFlags order)
+	public void TranslateWith(float x, float y, MatrixOrder order)
 	{
 		if (this.transform == null)
 		{
 			this.transform = new TransformMatrix();
 		}
-		this.transform.TranslateWith(value1, value2, order);
+		this.transform.TranslateWith(x, y, order);
 	}
 }

@@ -1,5 +1,5 @@
 /// <summary>
-/// Gradient fill whose segment count is fixed at 2 through GetSegmentCount.
+/// Gradient fill whose gradient type is fixed at 2 (radial) through GetGradientType.
 /// </summary>
 public sealed class GradientFill2 : GradientFill
 {
@@ -30,7 +30,7 @@ public sealed class GradientFill2 : GradientFill
 	{
 	}
 	
-	protected override int GetSegmentCount()
+	protected override int GetGradientType()
 	{
 		return 2;
 	}

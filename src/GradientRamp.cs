@@ -12,25 +12,25 @@ public sealed class GradientRamp : Brush
     private int position;
     private int step;
     private int gradientType = 1;
-    protected RectangleValues spaceMap = new RectangleValues();
+    protected RectangleValues bounds = new RectangleValues();
     private int[] colorTable = new int[1024];
 
     public GradientRamp(int x0, int y0, int x1, int y1, int angle) : this(x0, y0, x1, y1, angle, 1)
     {
     }
 
-    public GradientRamp(int x0, int y0, int x1, int y1, int angle, int linearGradientType)
+    public GradientRamp(int x0, int y0, int x1, int y1, int angle, int gradientType)
     {
         // A zero-width or zero-height box is widened by one unit so that later divisions by its
         // size do not divide by zero.
-        this.spaceMap.SetCorners(x0, y0, ((x1 == x0) ? (x0 + 1) : x1), ((y1 == y0) ? (y0 + 1) : y1));
-        this.ep = new AffineMatrix();
-        this.ep.Translate(-(x0 + x1) / 2, -(y0 + y1) / 2);
-        this.ep.SetRotation(-angle);
-        this.gradientType = linearGradientType;
-        int halfWidth = MathUtil.Atan(MathUtil.Divide(this.spaceMap.GetHeight(), ((this.spaceMap.GetWidth() == 0) ? 1 : this.spaceMap.GetWidth())));
-        int diagonal = IntPoint.Hypot(this.spaceMap.GetHeight(), this.spaceMap.GetWidth());
-        this.gradientLength = MathUtil.Multiply(diagonal, MathUtil.Max(MathUtil.Abs(MathUtil.Cos(angle - halfWidth)), MathUtil.Abs(MathUtil.Cos(angle + halfWidth))));
+        this.bounds.SetCorners(x0, y0, ((x1 == x0) ? (x0 + 1) : x1), ((y1 == y0) ? (y0 + 1) : y1));
+        this.patternMap = new AffineMatrix();
+        this.patternMap.Translate(-(x0 + x1) / 2, -(y0 + y1) / 2);
+        this.patternMap.Rotate(-angle);
+        this.gradientType = gradientType;
+        int diagonalAngle = MathUtil.Atan(MathUtil.Divide(this.bounds.GetHeight(), ((this.bounds.GetWidth() == 0) ? 1 : this.bounds.GetWidth())));
+        int diagonal = IntPoint.Hypot(this.bounds.GetHeight(), this.bounds.GetWidth());
+        this.gradientLength = MathUtil.Multiply(diagonal, MathUtil.Max(MathUtil.Abs(MathUtil.Cos(angle - diagonalAngle)), MathUtil.Abs(MathUtil.Cos(angle + diagonalAngle))));
     }
 
     public override bool IsSolid()
@@ -128,12 +128,12 @@ public sealed class GradientRamp : Brush
         {
             end = new IntPoint(start.X + 65536 * count, start.Y);
         }
-        if (this.er != null)
+        if (this.DeviceToPatternMap != null)
         {
-            start.Transform(this.er);
+            start.Transform(this.DeviceToPatternMap);
             if (count > 1)
             {
-                end.Transform(this.er);
+                end.Transform(this.DeviceToPatternMap);
             }
         }
         if (this.gradientType == 1)
@@ -151,7 +151,7 @@ public sealed class GradientRamp : Brush
             // Indices advance evenly in floating point across the span and are clamped to the
             // table at each pixel.
             float increment = (float)this.step / (float)count / 65536f;
-            float current = (float)index;
+            float current = index;
             for (int i = 0; i < count; i++)
             {
                 index = (int)current;

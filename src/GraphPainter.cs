@@ -20,7 +20,7 @@ public static class GraphPainter {
             int points = Math.Max(count, 2);
             Point[] curve = new Point[points];
             for(int i = 0; i < points; i++) {
-                int score = (int)Math.Min(sleepLog[Math.Min(i, count - 1)].Second, MaxScore);
+                int score = Math.Min(sleepLog[Math.Min(i, count - 1)].Second, MaxScore);
                 curve[i] = new Point(i * (rect.Width - 1) / (points - 1), bottom - score * bottom / MaxScore);
             }
             Point[] area = new Point[points + 2];
@@ -28,7 +28,7 @@ public static class GraphPainter {
             area[points] = new Point(rect.Width - 1, bottom);
             area[points + 1] = new Point(0, bottom);
             surface.FillShapePolygon(new LinearGradient(new Rectangle(0, 0, rect.Width, rect.Height), Color.Orange, Color.DarkBlue, 90f), area);
-            surface.DrawPolyline(new StrokeStyle(Color.White, 2f), curve);
+            surface.DrawCurve(new StrokeStyle(Color.White, 2f), curve);
         }
         surface.PaintTo(graphics, rect.X, rect.Y);
     }

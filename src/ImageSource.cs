@@ -54,19 +54,19 @@ public abstract class ImageSource
     /// </summary>
     public System.Drawing.Bitmap ToBitmap()
     {
-        int[] row = new int[this.width * this.height];
+        int[] pixels = new int[this.width * this.height];
         for (int y = 0; y < this.height; y++)
         {
             for (int x = 0; x < this.width; x++)
             {
-                row[y * this.width + x] = this.GetPixel(x, y);
+                pixels[y * this.width + x] = this.GetPixel(x, y);
             }
         }
         System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(this.width, this.height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
         System.Drawing.Imaging.BitmapData data = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, this.width, this.height), System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
         for (int y = 0; y < this.height; y++)
         {
-            System.Runtime.InteropServices.Marshal.Copy(row, y * this.width, new System.IntPtr(data.Scan0.ToInt64() + (long)y * data.Stride), this.width);
+            System.Runtime.InteropServices.Marshal.Copy(pixels, y * this.width, new System.IntPtr(data.Scan0.ToInt64() + (long)y * data.Stride), this.width);
         }
         bitmap.UnlockBits(data);
         return bitmap;

@@ -78,12 +78,12 @@ public class ImageStamp : IRenderTarget
 			this.stamp = stamp;
 			int scaleX = (int)(((long)stamp.raster.Width() << 16) / System.Math.Max(1, stamp.bounds.Width));
 			int scaleY = (int)(((long)stamp.raster.Height() << 16) / System.Math.Max(1, stamp.bounds.Height));
-			this.ep = new AffineMatrix(scaleX, scaleY, 0, 0, -stamp.bounds.X * scaleX, -stamp.bounds.Y * scaleY);
+			this.patternMap = new AffineMatrix(scaleX, scaleY, 0, 0, -stamp.bounds.X * scaleX, -stamp.bounds.Y * scaleY);
 		}
 
 		public override void FillSpan(int x, int y, int[] destination, int length)
 		{
-			this.stamp.FillSpan(this.er, x, y, destination, length);
+			this.stamp.FillSpan(this.DeviceToPatternMap, x, y, destination, length);
 		}
 	}
 }

@@ -22,10 +22,10 @@ public sealed class IntPoint
 		this.Y = p.Y;
 	}
 
-	public IntPoint (int screenX, int screenY)
+	public IntPoint (int x, int y)
 	{
-		this.X = screenX;
-		this.Y = screenY;
+		this.X = x;
+		this.Y = y;
 	}
 
 	public static bool IsUndefined(IntPoint p)
@@ -40,10 +40,10 @@ public sealed class IntPoint
 		return this;
 	}
 
-	public IntPoint Set(int screenX, int screenY)
+	public IntPoint Set(int x, int y)
 	{
-		this.X = screenX;
-		this.Y = screenY;
+		this.X = x;
+		this.Y = y;
 		return this;
 	}
 
@@ -54,8 +54,8 @@ public sealed class IntPoint
 	/// </summary>
 	public IntPoint Transform (AffineMatrix m)
 	{
-		int px = (int)((long)X * (long)m.M11 + (long)Y * (long)m.M22 >> 16) + m.OffsetX;
-		int py = (int)((long)Y * (long)m.M12 + (long)X * (long)m.M21 >> 16) + m.OffsetY;
+		int px = (int)((long)X * m.M11 + (long)Y * m.M22 >> 16) + m.OffsetX;
+		int py = (int)((long)Y * m.M12 + (long)X * m.M21 >> 16) + m.OffsetY;
 		X = px;
 		Y = py;
 

@@ -215,7 +215,7 @@ internal sealed class OutlineBuilder : PathBuilder
 		// Inside a curve, LineTo only records each piece and adds the piece before it. The last
 		// piece is therefore never in leftCurve or rightCurve, and its end side is added here
 		// instead.
-		this.outline.CloseFigure(this.leftCurve.SegmentCount, this.leftCurve.PointCount);
+		this.outline.EnsureCapacity(this.leftCurve.SegmentCount, this.leftCurve.PointCount);
 		int index = this.rightCurve.PointCount - 1;
 		for(int i = this.rightCurve.SegmentCount - 1; i >= 0; i--)
 		{

@@ -34,32 +34,32 @@ public class PathBuilder : PathVisitor
     }
 
     /// <summary>
-    /// Both points move to d, so a later ClosePath draws back to the most recent BeginAt.
+    /// Both points move to the given point, so a later ClosePath draws back to the most recent BeginAt.
     /// </summary>
-    public virtual void BeginAt(IntPoint d)
+    public virtual void BeginAt(IntPoint point)
     {
         if (!pathOpen)
         {
             pathOpen = true;
         }
 
-        startPoint.Assign(d);
-        currentPoint.Assign(d);
+        startPoint.Assign(point);
+        currentPoint.Assign(point);
     }
 
-    public virtual void LineTo(IntPoint d)
+    public virtual void LineTo(IntPoint point)
     {
-        currentPoint.Assign(d);
+        currentPoint.Assign(point);
     }
 
-    public virtual void QuadraticCurveTo(IntPoint d, IntPoint originStart)
+    public virtual void QuadraticCurveTo(IntPoint control, IntPoint end)
     {
         IntPoint normal = new IntPoint(currentPoint);
         // Second difference of the control polygon divided by 24 squared (576), so stepping 24
         // times by forward differences walks the curve at t = k/24.
-        IntPoint origins = new IntPoint((currentPoint.X - d.X * 2 + originStart.X) / 576, (currentPoint.Y - d.Y * 2 + originStart.Y) / 576);
+        IntPoint origins = new IntPoint((currentPoint.X - control.X * 2 + end.X) / 576, (currentPoint.Y - control.Y * 2 + end.Y) / 576);
         IntPoint halfNormal = new IntPoint(origins.X * 2, origins.Y * 2);
-        IntPoint accelerationStep = new IntPoint(origins.X + (d.X - currentPoint.X) * 2 / 24, origins.Y + (d.Y - currentPoint.Y) * 2 / 24);
+        IntPoint accelerationStep = new IntPoint(origins.X + (control.X - currentPoint.X) * 2 / 24, origins.Y + (control.Y - currentPoint.Y) * 2 / 24);
 
         // 23 interpolated points plus the final LineTo give 24 segments; the last one ends exactly
         // on the endpoint and absorbs integer rounding drift.
@@ -70,17 +70,17 @@ public class PathBuilder : PathVisitor
             LineTo(normal);
         }
 
-        LineTo(originStart);
+        LineTo(end);
     }
 
-    public virtual void CubicCurveTo(IntPoint d, IntPoint originStart, IntPoint originEnd)
+    public virtual void CubicCurveTo(IntPoint control1, IntPoint control2, IntPoint end)
     {
         // origins holds the second difference and halfNormal the third difference of the four
         // control points; 576 and 13824 are 24 squared and 24 cubed.
-        IntPoint origins = new IntPoint(currentPoint.X - d.X * 2 + originStart.X, currentPoint.Y - d.Y * 2 + originStart.Y);
-        IntPoint halfNormal = new IntPoint((d.X - originStart.X) * 3 - currentPoint.X + originEnd.X, (d.Y - originStart.Y) * 3 - currentPoint.Y + originEnd.Y);
+        IntPoint origins = new IntPoint(currentPoint.X - control1.X * 2 + control2.X, currentPoint.Y - control1.Y * 2 + control2.Y);
+        IntPoint halfNormal = new IntPoint((control1.X - control2.X) * 3 - currentPoint.X + end.X, (control1.Y - control2.Y) * 3 - currentPoint.Y + end.Y);
         IntPoint normal = new IntPoint(currentPoint);
-        IntPoint accelerationStep = new IntPoint((d.X - currentPoint.X) * 3 / 24 + origins.X * 3 / 576 + halfNormal.X / 13824, (d.Y - currentPoint.Y) * 3 / 24 + origins.Y * 3 / 576 + halfNormal.Y / 13824);
+        IntPoint accelerationStep = new IntPoint((control1.X - currentPoint.X) * 3 / 24 + origins.X * 3 / 576 + halfNormal.X / 13824, (control1.Y - currentPoint.Y) * 3 / 24 + origins.Y * 3 / 576 + halfNormal.Y / 13824);
         IntPoint step2 = new IntPoint(origins.X * 6 / 576 + halfNormal.X * 6 / 13824, origins.Y * 6 / 576 + halfNormal.Y * 6 / 13824);
         IntPoint step3 = new IntPoint(halfNormal.X * 6 / 13824, halfNormal.Y * 6 / 13824);
 
@@ -92,7 +92,7 @@ public class PathBuilder : PathVisitor
             LineTo(normal);
         }
 
-        LineTo(originEnd);
+        LineTo(end);
     }
 
     public virtual void ClosePath()

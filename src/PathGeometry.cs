@@ -63,7 +63,7 @@ public sealed class PathGeometry
 	/// </summary>
 	public PathGeometry(PathGeometry path, AffineMatrix matrix)
 	{
-		this.CloseFigure(path.segmentCount, path.pointCount);
+		this.EnsureCapacity(path.segmentCount, path.pointCount);
 		Array.Copy(path.segments, this.segments, path.segmentCount);
 		this.segmentCount = path.segmentCount;
 		for(int i = 0; i < path.pointCount; i++)
@@ -106,7 +106,7 @@ public sealed class PathGeometry
 
 	public void BezierTo(IntPoint control1, IntPoint control2, IntPoint end)
 	{
-		this.CloseFigure(1, 3);
+		this.EnsureCapacity(1, 3);
 		this.segments[this.segmentCount++] = BezierSegment;
 		this.points[this.pointCount++] = new IntPoint(control1);
 		this.points[this.pointCount++] = new IntPoint(control2);
@@ -120,7 +120,7 @@ public sealed class PathGeometry
 	{
 		if(this.segmentCount > 0 && this.segments[this.segmentCount - 1] != CloseSegment)
 		{
-			this.CloseFigure(1, 0);
+			this.EnsureCapacity(1, 0);
 			this.segments[this.segmentCount++] = CloseSegment;
 		}
 	}
@@ -128,7 +128,7 @@ public sealed class PathGeometry
 	/// <summary>
 	/// Makes room for that many more segments and points. The figure stays open.
 	/// </summary>
-	public void CloseFigure(int segmentRoom, int pointRoom)
+	public void EnsureCapacity(int segmentRoom, int pointRoom)
 	{
 		if(this.segmentCount + segmentRoom > this.segments.Length)
 		{
@@ -145,7 +145,7 @@ public sealed class PathGeometry
 	/// </summary>
 	public void Append(PathGeometry path)
 	{
-		this.CloseFigure(path.segmentCount, path.pointCount);
+		this.EnsureCapacity(path.segmentCount, path.pointCount);
 		Array.Copy(path.segments, 0, this.segments, this.segmentCount, path.segmentCount);
 		this.segmentCount += path.segmentCount;
 		for(int i = 0; i < path.pointCount; i++)
@@ -194,7 +194,7 @@ public sealed class PathGeometry
 
 	private void Add(byte kind, IntPoint point)
 	{
-		this.CloseFigure(1, 1);
+		this.EnsureCapacity(1, 1);
 		this.segments[this.segmentCount++] = kind;
 		this.points[this.pointCount++] = new IntPoint(point);
 	}
@@ -332,15 +332,15 @@ public sealed class PathGeometry
 	}
 
 	/// <summary>
-	/// The arc closed into a figure: through the centre (a pie) when closed is true, straight from
+	/// The arc closed into a figure: through the centre (a pie) when pie is true, straight from
 	/// its end back to its start (a chord) when it is false.
 	/// </summary>
-	public static PathGeometry CreatePie(int x0, int y0, int x1, int y1, int startAngle, int sweepAngle, bool closed)
+	public static PathGeometry CreatePie(int x0, int y0, int x1, int y1, int startAngle, int sweepAngle, bool pie)
 	{
 		int cx = (x0 + x1) / 2;
 		int cy = (y0 + y1) / 2;
 		PathGeometry path = new PathGeometry();
-		if(closed)
+		if(pie)
 		{
 			path.MoveTo(new IntPoint(cx, cy));
 			path.LineTo(PointAt(cx, cy, x1 - cx, y1 - cy, startAngle));

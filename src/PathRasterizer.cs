@@ -38,7 +38,7 @@ public sealed class PathRasterizer : PathBuilder
         this.surface = surface;
         this.rgb = new int[surface.GetWidth()];
         this.pixels = ((PixelImage)surface).Pixels;
-        // Fixed edge capacity; RasterCoding stops adding edges once 65535 are stored, so very
+        // Fixed edge capacity; AddEdges stops adding edges once 65535 are stored, so very
         // large paths are cut off.
         this.edges = new int[65535];
         this.sortBuffer = new int[65535];
@@ -181,23 +181,23 @@ public sealed class PathRasterizer : PathBuilder
         }
     }
 
-    public override void LineTo(IntPoint globalSize)
+    public override void LineTo(IntPoint point)
     {
         // minX and minY use the segment start point while maxX and maxY use its end point.
         minX = MathUtil.Min(minX, GetCurrentPoint().X);
-        maxX = MathUtil.Max(maxX, globalSize.X);
+        maxX = MathUtil.Max(maxX, point.X);
         minY = MathUtil.Min(minY, GetCurrentPoint().Y);
-        maxY = MathUtil.Max(maxY, globalSize.Y);
+        maxY = MathUtil.Max(maxY, point.Y);
 
-        RasterCoding(GetCurrentPoint().X, GetCurrentPoint().Y, globalSize.X, globalSize.Y);
-        base.LineTo(globalSize);
+        AddEdges(GetCurrentPoint().X, GetCurrentPoint().Y, point.X, point.Y);
+        base.LineTo(point);
     }
 
     /// <summary>
     /// Coordinates look like fixed point: x &gt;&gt; 12 gives 1/16-pixel columns and (y &lt;&lt; 2)
     /// &gt;&gt; 16 gives quarter-pixel rows. The shift left drops the top two bits of y.
     /// </summary>
-    private void RasterCoding(int v0, int v1, int v2, int v3)
+    private void AddEdges(int v0, int v1, int v2, int v3)
     {
         int rasterPosX = v0 >> 12;
         int rasterLengthX = v2 >> 12;
@@ -209,13 +209,13 @@ public sealed class PathRasterizer : PathBuilder
         int rasterPos2 = System.Math.Min(rasterPosY, rasterLengthY);
         int rasterLength2 = System.Math.Max(rasterPosY, rasterLengthY);
 
-        // +1 when x and y increase together, so k steps right as rows advance; otherwise it steps
+        // +1 when x and y increase together, so column steps right as rows advance; otherwise it steps
         // left.
-        int ge = ((v0 < v2 && v1 < v3) || (v0 >= v2 && v1 >= v3)) ? 1 : -1;
-        int k = ge == 1 ? rasterPos1 : rasterLength1;
+        int xStep = ((v0 < v2 && v1 < v3) || (v0 >= v2 && v1 >= v3)) ? 1 : -1;
+        int column = xStep == 1 ? rasterPos1 : rasterLength1;
         // Direction bit stored in bit 0 of each edge: 1 for downward segments, which PaintEdges
         // counts as +1 winding.
-        int bd = (v1 < v3) ? 1 : 0;
+        int direction = (v1 < v3) ? 1 : 0;
 
         // Segments entirely above or below the surface add nothing; horizontal segments (equal
         // rows) also produce no edges.
@@ -224,9 +224,9 @@ public sealed class PathRasterizer : PathBuilder
             return;
         }
 
-        int i = System.Math.Abs(rasterLength1 - rasterPos1);
-        int h = System.Math.Abs(rasterLength2 - rasterPos2);
-        int dy = h;
+        int xSpan = System.Math.Abs(rasterLength1 - rasterPos1);
+        int ySpan = System.Math.Abs(rasterLength2 - rasterPos2);
+        int dy = ySpan;
 
         rasterLength2 = System.Math.Min(rasterLength2, GetHeight() * 4);
 
@@ -242,18 +242,18 @@ public sealed class PathRasterizer : PathBuilder
 
                 // Packed edge: row in pixels from bit 17, clamped sub-column from bit 1, direction
                 // in bit 0. Sorting as ints orders edges by row, then by x.
-                edges[edgeCount++] = ((j / 4) << 17) | (System.Math.Max(0, System.Math.Min(GetWidth() * 16 - 1, k)) << 1) | bd;
+                edges[edgeCount++] = ((j / 4) << 17) | (System.Math.Max(0, System.Math.Min(GetWidth() * 16 - 1, column)) << 1) | direction;
             }
 
-            // Bresenham-style step: accumulate the x span and move k by whole columns each time dy
-            // passes h.
-            dy += i;
+            // Bresenham-style step: accumulate the x span and move column by whole columns each time dy
+            // passes ySpan.
+            dy += xSpan;
 
-            if (dy > h)
+            if (dy > ySpan)
             {
-                int n = (dy - 1) / h;
-                k += ge * n;
-                dy -= h * n;
+                int n = (dy - 1) / ySpan;
+                column += xStep * n;
+                dy -= ySpan * n;
             }
         }
     }

@@ -14,13 +14,13 @@ public sealed class SolidColorSource : Brush
         // One colour whatever the alpha of ArgbValue.
         return true;
     }
-    public override void FillSpan(Int32 x, Int32 y, Int32[] pC, Int32 length)
+    public override void FillSpan(Int32 x, Int32 y, Int32[] destination, Int32 length)
     {
-        // Writes only the first length entries of pC; x and y are ignored since the colour is
+        // Writes only the first length entries of destination; x and y are ignored since the colour is
         // constant.
         for (Int32 i = 0; i < length; i++)
         {
-            pC[i] = this.ArgbValue;
+            destination[i] = this.ArgbValue;
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Drawing.Drawing2D;
 
 /// <summary>
 /// Wraps a native stroke style. Widths are stored as 16.16 fixed point, so a width of 1.5 becomes
@@ -85,17 +86,16 @@ public sealed class StrokeStyle
 	public void SetStartCap(LineCap startCap)
 	{
 		this.startCap = startCap;
-		LineCap cap = startCap;
-		if (cap != LineCap.Flat)
+		if (startCap != LineCap.Flat)
 		{
-			if (cap == LineCap.Square)
+			if (startCap == LineCap.Square)
 			{
 				this.native.StartCap = 2;
 				return;
 			}
-			if (cap != LineCap.Round)
+			if (startCap != LineCap.Round)
 			{
-				if (cap != LineCap.Triangle)
+				if (startCap != LineCap.Triangle)
 				{
 					return;
 				}
@@ -120,17 +120,16 @@ public sealed class StrokeStyle
 	public void SetEndCap(LineCap endCap)
 	{
 		this.endCap = endCap;
-		LineCap cap = endCap;
-		if (cap != LineCap.Flat)
+		if (endCap != LineCap.Flat)
 		{
-			if (cap == LineCap.Square)
+			if (endCap == LineCap.Square)
 			{
 				this.native.EndCap = 2;
 				return;
 			}
-			if (cap != LineCap.Round)
+			if (endCap != LineCap.Round)
 			{
-				if (cap != LineCap.Triangle)
+				if (endCap != LineCap.Triangle)
 				{
 					return;
 				}
@@ -147,7 +146,7 @@ public sealed class StrokeStyle
 		}
 	}
 
-	public LineJoinStyle GetJoinStyle()
+	public LineJoin GetJoinStyle()
 	{
 		return this.joinStyle;
 	}
@@ -156,15 +155,14 @@ public sealed class StrokeStyle
 	/// Native join codes are 1 for miter, 2 for bevel and 3 for round. Any other value is recorded
 	/// only.
 	/// </summary>
-	public void SetJoinStyle(LineJoinStyle joinStyle)
+	public void SetJoinStyle(LineJoin joinStyle)
 	{
 		this.joinStyle = joinStyle;
-		LineJoinStyle style = joinStyle;
-		if (style != LineJoinStyle.Miter)
+		if (joinStyle != LineJoin.Miter)
 		{
-			if (style != LineJoinStyle.Round)
+			if (joinStyle != LineJoin.Round)
 			{
-				if (style != LineJoinStyle.Bevel)
+				if (joinStyle != LineJoin.Bevel)
 				{
 					return;
 				}
@@ -223,5 +221,5 @@ public sealed class StrokeStyle
 
 	private LineCap endCap;
 
-	private LineJoinStyle joinStyle;
+	private LineJoin joinStyle;
 }

@@ -3,14 +3,14 @@ using System;
 public sealed class TimeWindow
 {
 	/// <summary>
-	/// The window is inclusive at both ends. Example: with begin at 07:00, any time from 06:30 to
+	/// The window is inclusive at both ends. Example: with alarmTime at 07:00, any time from 06:30 to
 	/// 07:00 matches.
 	/// </summary>
-	public static bool IsWithinWindow(DateTime begin, DateTime current)
+	public static bool IsWithinWindow(DateTime alarmTime, DateTime current)
 	{
-		DateTime dateTime = TimeWindow.GetWindowStart(begin);
-		DateTime dateTime2 = TimeWindow.GetWindowEnd(begin);
-		return current >= dateTime && current <= dateTime2;
+		DateTime windowStart = TimeWindow.GetWindowStart(alarmTime);
+		DateTime windowEnd = TimeWindow.GetWindowEnd(alarmTime);
+		return current >= windowStart && current <= windowEnd;
 	}
 
 	public static DateTime GetWindowStart(DateTime referenceDate)

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 
 /// <summary>
 /// Wraps a 16.16 fixed-point affine matrix. Prepend puts the new operation before the existing one,
@@ -33,14 +34,14 @@ public sealed class TransformMatrix
 		if(matrix != null)
 		{
 			// Element order is M11, M21, M22, M12, OffsetX, OffsetY.
-			float[] listofmatrix = new float[6];
-			listofmatrix[0] = Fixed16.FixedToFloat(matrix.M11);
-			listofmatrix[1] = Fixed16.FixedToFloat(matrix.M21);
-			listofmatrix[2] = Fixed16.FixedToFloat(matrix.M22);
-			listofmatrix[3] = Fixed16.FixedToFloat(matrix.M12);
-			listofmatrix[4] = Fixed16.FixedToFloat(matrix.OffsetX);
-			listofmatrix[5] = Fixed16.FixedToFloat(matrix.OffsetY);
-			return listofmatrix;
+			float[] elements = new float[6];
+			elements[0] = Fixed16.FixedToFloat(matrix.M11);
+			elements[1] = Fixed16.FixedToFloat(matrix.M21);
+			elements[2] = Fixed16.FixedToFloat(matrix.M22);
+			elements[3] = Fixed16.FixedToFloat(matrix.M12);
+			elements[4] = Fixed16.FixedToFloat(matrix.OffsetX);
+			elements[5] = Fixed16.FixedToFloat(matrix.OffsetY);
+			return elements;
 		}
 		return null;
 	}
@@ -107,7 +108,7 @@ public sealed class TransformMatrix
 	/// <param name="value">the right hand side element in multiplication</param>
 	public void Multiply(TransformMatrix value) 
 	{
-		MultiplyWith(value, BlendFlags.Prepend);
+		MultiplyWith(value, MatrixOrder.Prepend);
 	}
 
 	/// <summary>
@@ -116,9 +117,9 @@ public sealed class TransformMatrix
 	/// <param name="value">the right hand side element in multiplication</param>
 	/// <param name="order"> if <code>Prepend</code>, multiplies <code>value</code> with <code>this</code>, 
 	///        else multiplies <code>this</code> with <code>value</code></param>
-	public void MultiplyWith(TransformMatrix value, BlendFlags order) 
+	public void MultiplyWith(TransformMatrix value, MatrixOrder order) 
 	{
-		if(order == BlendFlags.Prepend)
+		if(order == MatrixOrder.Prepend)
 		{
 			// Copies value, multiplies the current matrix into the copy, then makes the copy
 			// current, so value is left unchanged.
@@ -139,37 +140,37 @@ public sealed class TransformMatrix
 
 	public void Rotate(float angle)
 	{
-		RotateWith(angle, BlendFlags.Prepend);
+		RotateWith(angle, MatrixOrder.Prepend);
 	}
 
-	public void RotateWith(float angle, BlendFlags order)
+	public void RotateWith(float angle, MatrixOrder order)
 	{
-		if(order == BlendFlags.Prepend)
+		if(order == MatrixOrder.Prepend)
 		{
 			AffineMatrix t = AffineMatrix.Identity();
-			t.SetRotation(MathUtil.ToAngle(Fixed16.FloatToFixed(angle)));
+			t.Rotate(MathUtil.ToAngle(Fixed16.FloatToFixed(angle)));
 			t.Multiply(matrix);
 			matrix = t;
 		}
 		else
 		{
-			matrix.SetRotation(MathUtil.ToAngle(Fixed16.FloatToFixed(angle)));
+			matrix.Rotate(MathUtil.ToAngle(Fixed16.FloatToFixed(angle)));
 		}
 	}
 
 	public void RotateAround(float angle, FloatPoint point)
 	{
-		RotateAroundWith(angle, point, BlendFlags.Prepend);
+		RotateAroundWith(angle, point, MatrixOrder.Prepend);
 	}
 
-	public void RotateAroundWith(float angle, FloatPoint point, BlendFlags order)
+	public void RotateAroundWith(float angle, FloatPoint point, MatrixOrder order)
 	{
-		if(order == BlendFlags.Prepend)
+		if(order == MatrixOrder.Prepend)
 		{
 			AffineMatrix t = AffineMatrix.Identity();
 			// Moves the pivot to the origin, rotates, then moves back.
 			t.Translate(Fixed16.FloatToFixed(-point.X()), Fixed16.FloatToFixed(-point.Y()));
-			t.SetRotation(MathUtil.ToAngle(Fixed16.FloatToFixed(angle)));
+			t.Rotate(MathUtil.ToAngle(Fixed16.FloatToFixed(angle)));
 			t.Translate(Fixed16.FloatToFixed(point.X()), Fixed16.FloatToFixed(point.Y()));
 			t.Multiply(matrix);
 			matrix = t;
@@ -177,7 +178,7 @@ public sealed class TransformMatrix
 		else
 		{
 			matrix.Translate(Fixed16.FloatToFixed(-point.X()), Fixed16.FloatToFixed(-point.Y()));
-			matrix.SetRotation(MathUtil.ToAngle(Fixed16.FloatToFixed(angle)));
+			matrix.Rotate(MathUtil.ToAngle(Fixed16.FloatToFixed(angle)));
 			matrix.Translate(Fixed16.FloatToFixed(point.X()), Fixed16.FloatToFixed(point.Y()));
 		}
 	}
@@ -189,7 +190,7 @@ public sealed class TransformMatrix
 	/// <param name="y">scale factor </param>
 	public void Scale(float x, float y) 
 	{
-		ScaleWith(x, y, BlendFlags.Prepend);
+		ScaleWith(x, y, MatrixOrder.Prepend);
 	}
 
 	/// <summary>
@@ -200,9 +201,9 @@ public sealed class TransformMatrix
 	/// <param name="order"> if <code>Prepend</code>, multiplies the <code>x, y</code> scale
 	///        with <code>this</code>, else multiplies <code>this</code> with the scale.
 	/// </param>
-	public void ScaleWith(float x, float y, BlendFlags order) 
+	public void ScaleWith(float x, float y, MatrixOrder order) 
 	{
-		if(order == BlendFlags.Prepend)
+		if(order == MatrixOrder.Prepend)
 		{
 			AffineMatrix scaleMatrix = AffineMatrix.Identity();
 			scaleMatrix.ScaleBy(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y));
@@ -217,21 +218,21 @@ public sealed class TransformMatrix
 
 	public void Skew(float x, float y) 
 	{
-		SkewWith(x, y, BlendFlags.Prepend);
+		SkewWith(x, y, MatrixOrder.Prepend);
 	}
 
-	public void SkewWith(float x, float y, BlendFlags order) 
+	public void SkewWith(float x, float y, MatrixOrder order) 
 	{
-		if(order == BlendFlags.Prepend)
+		if(order == MatrixOrder.Prepend)
 		{
 			AffineMatrix skewMatrix = AffineMatrix.Identity();
-			skewMatrix.SetTranslation(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y));
+			skewMatrix.Shear(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y));
 			skewMatrix.Multiply(matrix);
 			matrix = skewMatrix;
 		}
 		else
 		{
-			matrix.SetTranslation(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y));
+			matrix.Shear(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y));
 		}
 	}
 
@@ -303,12 +304,12 @@ public sealed class TransformMatrix
 
 	public void Translate(float x, float y) 
 	{
-		TranslateWith(x, y, BlendFlags.Prepend);
+		TranslateWith(x, y, MatrixOrder.Prepend);
 	}
 
-	public void TranslateWith(float x, float y, BlendFlags order) 
+	public void TranslateWith(float x, float y, MatrixOrder order) 
 	{
-		if(order == BlendFlags.Prepend)
+		if(order == MatrixOrder.Prepend)
 		{
 			AffineMatrix translateMatrix = AffineMatrix.Identity();
 			translateMatrix.Translate(Fixed16.FloatToFixed(x), Fixed16.FloatToFixed(y));

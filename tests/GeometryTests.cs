@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using Xunit;
 
 /// <summary>
@@ -46,17 +47,17 @@ public class GeometryTests
 		switch (shape)
 		{
 			case "line": surface.DrawLineInts(pen, 10, 50, 90, 50); break;
-			case "curve": surface.DrawPolyline(pen, peak); break;
-			case "polyline": surface.FillPolyline(pen, peak); break;
-			case "closed curve": surface.FillPolygon(pen, triangle); break;
-			case "polygon": surface.FillBezier(pen, triangle); break;
+			case "curve": surface.DrawCurve(pen, peak); break;
+			case "polyline": surface.DrawLines(pen, peak); break;
+			case "closed curve": surface.DrawClosedCurve(pen, triangle); break;
+			case "polygon": surface.DrawPolygon(pen, triangle); break;
 			case "arc": surface.DrawArcInts(pen, 20, 20, 60, 60, 0, 90); break;
 			case "bezier": surface.DrawBezierPoints(pen, new Point(10, 90), new Point(10, 10), new Point(90, 10), new Point(90, 90)); break;
 			case "rectangle": surface.DrawRectInts(pen, 20, 20, 60, 60); break;
-			case "ellipse": surface.FillRectInts(pen, 20, 20, 60, 60); break;
-			case "round rectangle": surface.FillRectFStroke(pen, new RectangleF(20, 20, 60, 60), 15, 15); break;
+			case "ellipse": surface.DrawEllipseInts(pen, 20, 20, 60, 60); break;
+			case "round rectangle": surface.DrawRoundedRectF(pen, new RectangleF(20, 20, 60, 60), 15, 15); break;
 			// On a wide ellipse the 45 degree side of the pie still runs along the diagonal.
-			case "pie": surface.FillArcInts(pen, 0, 30, 100, 40, 0, 45); break;
+			case "pie": surface.DrawPieInts(pen, 0, 30, 100, 40, 0, 45); break;
 			default: surface.DrawPath(pen, Path(20, 20, 20, 80, 80, 80, true)); break;
 		}
 		Ink(surface, onX, onY, true);
@@ -102,10 +103,10 @@ public class GeometryTests
 	/// it within the half width, a bevel neither.
 	/// </summary>
 	[Theory]
-	[InlineData(LineJoinStyle.Miter, true, true)]
-	[InlineData(LineJoinStyle.Bevel, false, false)]
-	[InlineData(LineJoinStyle.Round, false, true)]
-	public void ThickPathTurnsWithItsJoin(LineJoinStyle join, bool miterCorner, bool roundCorner)
+	[InlineData(LineJoin.Miter, true, true)]
+	[InlineData(LineJoin.Bevel, false, false)]
+	[InlineData(LineJoin.Round, false, true)]
+	public void ThickPathTurnsWithItsJoin(LineJoin join, bool miterCorner, bool roundCorner)
 	{
 		DrawingSurface surface = White(100, 100);
 		StrokeStyle pen = new StrokeStyle(Color.Black, 20f);

@@ -81,12 +81,12 @@ public class RasterTests
 		switch (shape)
 		{
 			case "rectangle": surface.FillShapeRect(red, new Rectangle(20, 20, 60, 60)); break;
-			case "ellipse": surface.DrawShapeRect(red, new Rectangle(20, 20, 60, 60)); break;
+			case "ellipse": surface.FillShapeEllipse(red, new Rectangle(20, 20, 60, 60)); break;
 			case "polygon": surface.FillShapePolygon(red, new[] { new Point(20, 20), new Point(80, 20), new Point(20, 80) }); break;
-			case "closed curve": surface.DrawShapePolygon(red, new[] { new Point(20, 80), new Point(50, 20), new Point(80, 80) }); break;
-			case "pie": surface.DrawShapeArcInts(red, 20, 20, 60, 60, 0, 90); break;
-			case "round rectangle": surface.DrawShapeRectFStroke(red, new RectangleF(20, 20, 60, 60), 15, 15); break;
-			default: surface.DrawShapePath(red, Triangle()); break;
+			case "closed curve": surface.FillShapeClosedCurve(red, new[] { new Point(20, 80), new Point(50, 20), new Point(80, 80) }); break;
+			case "pie": surface.FillShapePieInts(red, 20, 20, 60, 60, 0, 90); break;
+			case "round rectangle": surface.FillShapeRoundedRectF(red, new RectangleF(20, 20, 60, 60), 15, 15); break;
+			default: surface.FillShapePath(red, Triangle()); break;
 		}
 		Near(Color.Red, Px(surface, inX, inY));
 		Near(Color.White, Px(surface, outX, outY));
@@ -106,7 +106,7 @@ public class RasterTests
 		{
 			path.Geometry.LineTo(new IntPoint((i % 2) * (10 << 16), (i % 2) * (2000 << 16)));
 		}
-		Assert.Null(Record.Exception(() => surface.DrawShapePath(new SolidColorSource(Color.Red.ToArgb()), path)));
+		Assert.Null(Record.Exception(() => surface.FillShapePath(new SolidColorSource(Color.Red.ToArgb()), path)));
 	}
 
 	static PathData Triangle()
