@@ -3,9 +3,9 @@
 /// row; IsSolid tells that every pixel has one colour, so the rasterizer reads it only once. A
 /// brush is its own render target.
 /// GetTransform and SetTransform hold the brush's transform from its own space onto the device;
-/// Transform composes a further matrix after it. A subclass sets patternMap, its own map into pattern
-/// space, and reads DeviceToPatternMap, the map from device pixels (16.16) into pattern space: the inverse of
-/// the transform followed by patternMap.
+/// Transform composes a further matrix after it. A subclass sets patternMap, its own map into
+/// pattern space, and reads DeviceToPatternMap, the map from device pixels (16.16) into pattern
+/// space: the inverse of the transform followed by patternMap.
 /// </summary>
 public abstract class Brush : IRenderTarget
 {

@@ -34,7 +34,8 @@ public class PathBuilder : PathVisitor
     }
 
     /// <summary>
-    /// Both points move to the given point, so a later ClosePath draws back to the most recent BeginAt.
+    /// Both points move to the given point, so a later ClosePath draws back to the most recent
+    /// BeginAt.
     /// </summary>
     public virtual void BeginAt(IntPoint point)
     {

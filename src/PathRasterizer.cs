@@ -209,8 +209,8 @@ public sealed class PathRasterizer : PathBuilder
         int rasterPos2 = System.Math.Min(rasterPosY, rasterLengthY);
         int rasterLength2 = System.Math.Max(rasterPosY, rasterLengthY);
 
-        // +1 when x and y increase together, so column steps right as rows advance; otherwise it steps
-        // left.
+        // +1 when x and y increase together, so column steps right as rows advance; otherwise it
+        // steps left.
         int xStep = ((v0 < v2 && v1 < v3) || (v0 >= v2 && v1 >= v3)) ? 1 : -1;
         int column = xStep == 1 ? rasterPos1 : rasterLength1;
         // Direction bit stored in bit 0 of each edge: 1 for downward segments, which PaintEdges
@@ -245,8 +245,8 @@ public sealed class PathRasterizer : PathBuilder
                 edges[edgeCount++] = ((j / 4) << 17) | (System.Math.Max(0, System.Math.Min(GetWidth() * 16 - 1, column)) << 1) | direction;
             }
 
-            // Bresenham-style step: accumulate the x span and move column by whole columns each time dy
-            // passes ySpan.
+            // Bresenham-style step: accumulate the x span and move column by whole columns each time
+            // dy passes ySpan.
             dy += xSpan;
 
             if (dy > ySpan)

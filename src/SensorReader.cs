@@ -14,7 +14,7 @@ internal sealed class SensorReader : OrientationMonitorBase
 	}
 
 	/// <summary>
-	/// Each call opens the intPtr, sends one control code and closes the handle again, even if the
+	/// Each call opens the device, sends one control code and closes the handle again, even if the
 	/// call throws.
 	/// </summary>
 	private static void DeviceIoControl(int ioControlCode, int[] inBytes, int[] outBytes)
@@ -45,7 +45,7 @@ internal sealed class SensorReader : OrientationMonitorBase
 		int[] array = new int[3];
 		Vector3 result = default(Vector3);
 		SensorReader.DeviceIoControl(1015, new int[1], array);
-		// The intPtr axes are remapped: X comes from element 1, Y from element 0, and Z is
+		// The device axes are remapped: X comes from element 1, Y from element 0, and Z is
 		// negated. The scale is applied afterwards.
 		result.SetX(array[1]);
 		result.SetY(array[0]);

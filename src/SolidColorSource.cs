@@ -16,8 +16,8 @@ public sealed class SolidColorSource : Brush
     }
     public override void FillSpan(Int32 x, Int32 y, Int32[] destination, Int32 length)
     {
-        // Writes only the first length entries of destination; x and y are ignored since the colour is
-        // constant.
+        // Writes only the first length entries of destination; x and y are ignored since the colour
+        // is constant.
         for (Int32 i = 0; i < length; i++)
         {
             destination[i] = this.ArgbValue;
